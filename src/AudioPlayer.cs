@@ -1,0 +1,213 @@
+using System;
+using JetBrains.Annotations;
+using UnityEngine;
+using UnityEngine.Audio;
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// Plays clips on a small pool of sources in turn, so a new sound does not cut the previous one.
+/// </summary>
+[UsedImplicitly]
+public class AudioPlayer : MonoBehaviour
+{
+    private const int Layers = 2;
+    public string MixerLayer = "ZombieSound";
+    #region Editor
+    public List<AudioClip> Clips;
+    public AudioSpread Spread = AudioSpread._3D;
+    #endregion Editor
+
+    #region Inner
+
+    private int currentplay;
+    private List<AudioClip> FilteredClips = new List<AudioClip>();
+    private List<AudioSource> Sources = new List<AudioSource>();
+    private AudioSource CurrentSource;
+    private AudioClip CurrentClip;
+
+    [System.Serializable]
+    public class AudioClipNamed
+    {
+        public AudioClip clip;
+        public string name;
+
+        public AudioClipNamed(string name, AudioClip clip)
+        {
+            this.clip = clip;
+            this.name = name;
+        }
+    }
+    public List<AudioClipNamed> ClipNamed = new List<AudioClipNamed>();
+    #endregion Inner
+
+    #region Selected
+
+    private List<AudioClipNamed> IdleClips;
+    private int IdleClipsCount;
+    private List<AudioClipNamed> RageClips;
+    private int RageClipsCount;
+    private List<AudioClipNamed> ShotClips;
+    private int ShotClipsCount;
+    private List<AudioClipNamed> DeathClips;
+    private int DeathClipsCount;
+
+    #endregion
+
+    /// <summary>
+    /// Adds the sources and a name index; a sound call runs it lazily only while ClipNamed is
+    /// empty.
+    /// </summary>
+    public void Init()
+    {
+        var Data = new List<AudioMixerGroup>();
+        Data.AddRange(Resources.FindObjectsOfTypeAll<AudioMixerGroup>());
+        for (var i = 0; i < Layers; i++)
+        {
+            var source = gameObject.AddComponent<AudioSource>();
+            if (Spread == AudioSpread._2D) source.spatialBlend = 0f;
+            if (Spread == AudioSpread._3D) source.spatialBlend = 1f;
+            // Null when no group has the MixerLayer name; the source then goes to the default
+            // output.
+            source.outputAudioMixerGroup = Data.Find(query => query.name == MixerLayer);
+            source.playOnAwake = false;
+            source.loop = false;
+            Sources.Add(source);
+        }
+
+        for (var i = 0; i < Clips.Count; i++)
+        {
+            ClipNamed.Add(new AudioClipNamed(Clips[i].name, Clips[i]));
+        }
+
+        IdleClips = ClipNamed.FindAll(query => query.name.Contains("idle"));
+        // Stored as the highest index for the inclusive RandomRange; it is -1 when no clip
+        // matches.
+        IdleClipsCount = IdleClips.Count - 1;
+        RageClips = ClipNamed.FindAll(query => query.name.Contains("rage"));
+        RageClipsCount = RageClips.Count - 1;
+        ShotClips = ClipNamed.FindAll(query => query.name.Contains("shot"));
+        ShotClipsCount = ShotClips.Count - 1;
+        DeathClips = ClipNamed.FindAll(query => query.name.Contains("death"));
+        DeathClipsCount = DeathClips.Count - 1;
+    }
+
+    public void PlaySound(string clipname)
+    {
+        if (ClipNamed.Count == 0)
+            Init();
+        // With no clips, Init would run again on every call; this stops here instead.
+        if (ClipNamed.Count == 0) return;
+
+        CurrentClip = GetClip(clipname);
+
+        if (CurrentClip == null) return;
+
+        PlayCurrentClip();
+    }
+
+    public void PlaySoundRandom()
+    {
+        if (ClipNamed.Count == 0)
+            Init();
+        if (ClipNamed.Count == 0) return;
+
+        // Count - 1 as the upper bound assumes Utils.RandomRange is inclusive.
+        CurrentClip = ClipNamed[Utils.RandomRange(0, ClipNamed.Count - 1)].clip;
+
+        PlayCurrentClip();
+    }
+
+    public void PlaySoundRandomFiltered(string key)
+    {
+        if (ClipNamed.Count == 0)
+            Init();
+
+        CurrentClip = GetRandomClip(key);
+
+        PlayCurrentClip();
+    }
+
+    private void PlayCurrentClip()
+    {
+        if (Sources.Count <= 0) return;
+        if (CurrentClip == null) return;
+
+        // Round robin across the sources: with 2 layers the plays go 0, 1, 0, 1.
+        if (currentplay >= Sources.Count) currentplay = 0;
+        CurrentSource = Sources[currentplay];
+        CurrentSource.clip = CurrentClip;
+
+        // A source on a disabled object is still assigned the clip and the index still advances.
+        if (CurrentSource.isActiveAndEnabled)
+            CurrentSource.Play();
+
+        currentplay++;
+    }
+
+    private AudioClip GetClip(string clipname)
+    {
+        for (var i = 0; i < ClipNamed.Count; i++)
+        {
+            if (ClipNamed[i].name == clipname)
+            {
+                return ClipNamed[i].clip;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Picks a random clip whose name contains key; returns null with a warning if none matches.
+    /// </summary>
+    AudioClip GetRandomClip(string key)
+    {
+        FilteredClips.Clear();
+        for (var i = 0; i < ClipNamed.Count; i++)
+        {
+            if (ClipNamed[i].name.Contains(key))
+            {
+                FilteredClips.Add(ClipNamed[i].clip);
+            }
+        }
+
+        if (FilteredClips.Count == 0)
+        {
+            Debug.LogWarning("Cannot play " + key, this);
+            return null;
+        }
+
+        return FilteredClips[Utils.RandomRange(0, FilteredClips.Count - 1)];
+    }
+    
+    //zombie flesh sounds
+    public void PlayRandomIdle()
+    {
+        CurrentClip = IdleClips[Utils.RandomRange(0, IdleClipsCount)].clip;
+        PlayCurrentClip();
+    }
+
+    public void PlayRandomRage()
+    {
+        CurrentClip = RageClips[Utils.RandomRange(0, RageClipsCount)].clip;
+        PlayCurrentClip();
+    }
+
+    public void PlayRandomShot()
+    {
+        CurrentClip = ShotClips[Utils.RandomRange(0, ShotClipsCount)].clip;
+        PlayCurrentClip();
+    }
+
+    public void PlayRandomDeath()
+    {
+        CurrentClip = DeathClips[Utils.RandomRange(0, DeathClipsCount)].clip;
+        PlayCurrentClip();
+    }
+
+    public enum AudioSpread
+    {
+        _2D,
+        _3D
+    }
+}

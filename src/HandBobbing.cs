@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class HandBobbing : MonoBehaviour
+{
+
+    public float Amplitude;
+    public float Frequency;
+
+    Vector3 position;
+    float timer;
+    float timer2;
+    // Update is called once per frame
+    void Update()
+    {
+        // Bobbing applies while there is move input. Otherwise the hand eases back to the local
+        // origin within about 2/Frequency seconds.
+        if (Mathf.Abs(InputAxisWrapper.GetAxis("Horizontal")) > Mathf.Epsilon ||
+             Mathf.Abs(InputAxisWrapper.GetAxis("Vertical")) > Mathf.Epsilon)
+        {
+            timer2 = 0;
+            // Reads the already bobbed position, so the offsets add up frame by frame instead of
+            // swinging around a fixed centre.
+            position = transform.localPosition;
+            timer += Time.deltaTime;
+            transform.localPosition = new Vector3(
+             position.x,
+            position.y + Mathf.Sin(timer * Frequency) * Amplitude,
+            position.z);
+        }
+        
+        else
+        {
+            if (timer2 < 1)
+            {
+                timer2 += Time.deltaTime * (Frequency / 2);
+                transform.localPosition = Vector3.Lerp(transform.localPosition, Vector3.zero, timer2);
+            }
+        }
+    }
+}

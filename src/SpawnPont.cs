@@ -1,0 +1,61 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Spawn area that queues itself with the RespawnManager while something is inside its trigger.
+/// </summary>
+public class SpawnPont : MonoBehaviour
+{
+    public float DistanceFromStart;
+    public float Hardness;
+    public int _spawned;
+
+    public List<AI_Agent_Enemy> Spawned = new List<AI_Agent_Enemy>();
+    public bool SpawnDoctor = true;
+    public bool SpawnWorker = true;
+    public bool SpawnOffice = true;
+    public bool SpawnSport = true;
+    public bool SpawnMilitary = true;
+    public bool SpawnCivillian = true;
+    public bool SpawnPolice = true;
+    public int spawnlimit = 2;
+    public int spawned
+    {
+        get
+        {
+            return _spawned;
+        }
+        set
+        {
+            // Going over spawnlimit hands everything spawned here to the despawn queue first.
+            if (value > spawnlimit)
+            {
+                Despawn();
+            }
+            _spawned = value;
+        }
+    }
+
+    void OnTriggerEnter(Collider other)
+    {
+        Singleton<RespawnManager>.GetInstance().AddSpawnQueue(this);
+    }
+
+    void OnTriggerExit(Collider other)
+    {
+        Singleton<RespawnManager>.GetInstance().SpawnQueue.Remove(this);
+        Despawn();
+    }
+
+    void Despawn()
+    {
+        if (Spawned.Count > 0)
+        {
+            Singleton<RespawnManager>.GetInstance().DespawnQueue.AddRange(Spawned);
+            // Setting the count back through the property stays below the limit, so it does not
+            // despawn again.
+            spawned -= Spawned.Count;
+            Spawned.Clear();
+        }
+    }
+}
