@@ -182,6 +182,7 @@ public class Agent_Human : AI_Agent
         OnAmmoPickup += Medkit._CollectAmmo;
         StatisticsManager.GetInstance().OnFrag += KillsByWeapon;
         CheatingDetectionStart();
+        CommandHandlers.RegisterCommandHandlers(this);
     }
 
     private void CheatingDetectionStart()

@@ -1,0 +1,268 @@
+// Stand-in for Unity's colliders (Unity engine): sphere, axis-aligned box and the upright CharacterController capsule.
+using System;
+
+namespace UnityEngine
+{
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+    public class PhysicMaterial : Object
+    {
+        public PhysicMaterial() { }
+        public PhysicMaterial(string name) { this.name = name; }
+    }
+
+    public abstract class Collider : Component
+    {
+        bool m_Enabled = true;
+        public bool isTrigger;
+        public PhysicMaterial sharedMaterial;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                if (!IsLiveInHierarchy) return;
+                if (value) OnEngineEnable(); else OnEngineDisable();
+            }
+        }
+
+        // The Rigidbody on this object or the nearest parent.
+        public Rigidbody attachedRigidbody
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.parent)
+                {
+                    Rigidbody r = t.GetComponent<Rigidbody>();
+                    if (r != null) return r;
+                }
+                return null;
+            }
+        }
+
+        internal override bool EngineEnabled { get { return m_Enabled; } }
+        internal override void OnEngineEnable() { Physics.SetLive(this, true); }
+        internal override void OnEngineDisable() { Physics.SetLive(this, false); }
+
+        // Shape: a core (point, upright segment or box) grown by a radius.
+        internal abstract Vector3 WorldCenter { get; }
+        internal abstract float Inflate { get; }
+        internal abstract float BoundRadius { get; }
+        internal abstract Vector3 ClosestCore(Vector3 p);
+        internal abstract bool IntersectRay(Vector3 o, Vector3 d, out float t);
+
+        internal virtual bool Contains(Vector3 p)
+        {
+            float r = Inflate;
+            return (ClosestCore(p) - p).sqrMagnitude < r * r;
+        }
+
+        internal virtual Vector3 NormalAt(Vector3 p)
+        {
+            Vector3 n = p - ClosestCore(p);
+            return n.sqrMagnitude > 1e-12f ? n.normalized : Vector3.up;
+        }
+
+        internal Vector3 WorldPoint(Vector3 local)
+        {
+            return transform.position + transform.rotation * Vector3.Scale(local, WorldScale);
+        }
+
+        internal Vector3 WorldScale
+        {
+            get
+            {
+                Vector3 s = Vector3.one;
+                for (Transform t = transform; t != null; t = t.parent) s = Vector3.Scale(s, t.localScale);
+                return new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
+            }
+        }
+
+        internal static bool RaySphere(Vector3 o, Vector3 d, Vector3 c, float r, out float t)
+        {
+            t = 0;
+            Vector3 m = o - c;
+            float b = Vector3.Dot(m, d), cc = Vector3.Dot(m, m) - r * r;
+            if (cc > 0 && b > 0) return false;
+            float disc = b * b - cc;
+            if (disc < 0) return false;
+            t = Mathf.Max(0, -b - Mathf.Sqrt(disc));
+            return true;
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+
+        internal override Vector3 WorldCenter { get { return WorldPoint(center); } }
+        internal override float Inflate { get { Vector3 s = WorldScale; return radius * Mathf.Max(s.x, Mathf.Max(s.y, s.z)); } }
+        internal override float BoundRadius { get { return Inflate; } }
+        internal override Vector3 ClosestCore(Vector3 p) { return WorldCenter; }
+        internal override bool IntersectRay(Vector3 o, Vector3 d, out float t) { return RaySphere(o, d, WorldCenter, Inflate, out t); }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+
+        internal override Vector3 WorldCenter { get { return WorldPoint(center); } }
+        internal Vector3 Extents { get { return Vector3.Scale(new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)), WorldScale) * 0.5f; } }
+        internal override float Inflate { get { return 0; } }
+        internal override float BoundRadius { get { return Extents.magnitude; } }
+
+        internal override Vector3 ClosestCore(Vector3 p)
+        {
+            Vector3 c = WorldCenter, e = Extents;
+            return new Vector3(Mathf.Clamp(p.x, c.x - e.x, c.x + e.x), Mathf.Clamp(p.y, c.y - e.y, c.y + e.y), Mathf.Clamp(p.z, c.z - e.z, c.z + e.z));
+        }
+
+        internal override bool Contains(Vector3 p)
+        {
+            Vector3 d = p - WorldCenter, e = Extents;
+            return Mathf.Abs(d.x) < e.x && Mathf.Abs(d.y) < e.y && Mathf.Abs(d.z) < e.z;
+        }
+
+        internal override Vector3 NormalAt(Vector3 p)
+        {
+            // The face the point lies on: the axis where it is relatively farthest out.
+            Vector3 d = p - WorldCenter, e = Extents;
+            float rx = Ratio(d.x, e.x), ry = Ratio(d.y, e.y), rz = Ratio(d.z, e.z);
+            if (rx >= ry && rx >= rz) return new Vector3(Mathf.Sign(d.x), 0, 0);
+            return ry >= rz ? new Vector3(0, Mathf.Sign(d.y), 0) : new Vector3(0, 0, Mathf.Sign(d.z));
+        }
+
+        static float Ratio(float d, float e) { return e > 1e-6f ? Mathf.Abs(d) / e : 1; }
+
+        internal override bool IntersectRay(Vector3 o, Vector3 d, out float t)
+        {
+            Vector3 c = WorldCenter, e = Extents;
+            float tmin = 0, tmax = float.PositiveInfinity;
+            t = 0;
+            if (!Slab(o.x, d.x, c.x, e.x, ref tmin, ref tmax) || !Slab(o.y, d.y, c.y, e.y, ref tmin, ref tmax) || !Slab(o.z, d.z, c.z, e.z, ref tmin, ref tmax)) return false;
+            t = tmin;
+            return true;
+        }
+
+        static bool Slab(float o, float d, float c, float e, ref float tmin, ref float tmax)
+        {
+            if (Mathf.Abs(d) < 1e-9f) return o >= c - e && o <= c + e;
+            float t1 = (c - e - o) / d, t2 = (c + e - o) / d;
+            tmin = Mathf.Max(tmin, Mathf.Min(t1, t2));
+            tmax = Mathf.Min(tmax, Mathf.Max(t1, t2));
+            return tmin <= tmax;
+        }
+
+        internal static bool Overlap(BoxCollider a, BoxCollider b)
+        {
+            Vector3 d = a.WorldCenter - b.WorldCenter, e = a.Extents + b.Extents;
+            return Mathf.Abs(d.x) <= e.x && Mathf.Abs(d.y) <= e.y && Mathf.Abs(d.z) <= e.z;
+        }
+    }
+
+    // The capsule stays upright; Move/SimpleMove stand it on the solid collider below.
+    public class CharacterController : Collider
+    {
+        public Vector3 center;
+        public float height = 2f;
+        public float radius = 0.5f;
+        public float slopeLimit = 45f;
+        public float stepOffset = 0.3f;
+        public float skinWidth = 0.08f;
+        bool m_Grounded;
+        float m_FallSpeed;
+        Vector3 m_Velocity;
+        CollisionFlags m_Flags;
+
+        public bool isGrounded { get { return m_Grounded; } }
+        public Vector3 velocity { get { return m_Velocity; } }
+        public CollisionFlags collisionFlags { get { return m_Flags; } }
+
+        internal override Vector3 WorldCenter { get { return transform.position + transform.rotation * Vector3.Scale(center, WorldScale); } }
+        internal override float Inflate { get { Vector3 s = WorldScale; return radius * Mathf.Max(s.x, s.z); } }
+        float HalfHeight { get { return Mathf.Max(height * WorldScale.y * 0.5f, Inflate); } }
+        internal override float BoundRadius { get { return HalfHeight; } }
+
+        internal override Vector3 ClosestCore(Vector3 p)
+        {
+            Vector3 c = WorldCenter;
+            float h = HalfHeight - Inflate;
+            return new Vector3(c.x, Mathf.Clamp(p.y, c.y - h, c.y + h), c.z);
+        }
+
+        internal override bool IntersectRay(Vector3 o, Vector3 d, out float t)
+        {
+            Vector3 c = WorldCenter;
+            float r = Inflate, h = HalfHeight - r, tt;
+            bool hit = false;
+            t = float.PositiveInfinity;
+            if (RaySphere(o, d, c + Vector3.up * h, r, out tt)) { t = tt; hit = true; }
+            if (RaySphere(o, d, c - Vector3.up * h, r, out tt) && tt < t) { t = tt; hit = true; }
+            float a = d.x * d.x + d.z * d.z;
+            if (a > 1e-12f)
+            {
+                float ox = o.x - c.x, oz = o.z - c.z;
+                float b = ox * d.x + oz * d.z, cc = ox * ox + oz * oz - r * r, disc = b * b - a * cc;
+                if (disc >= 0)
+                {
+                    tt = (-b - Mathf.Sqrt(disc)) / a;
+                    float y = o.y + d.y * tt - c.y;
+                    if (tt >= 0 && y >= -h && y <= h && tt < t) { t = tt; hit = true; }
+                }
+            }
+            return hit;
+        }
+
+        public bool SimpleMove(Vector3 speed)
+        {
+            float dt = Time.deltaTime;
+            m_FallSpeed = m_Grounded ? Physics.gravity.y * dt : m_FallSpeed + Physics.gravity.y * dt;
+            Move(new Vector3(speed.x * dt, m_FallSpeed * dt, speed.z * dt));
+            if (m_Grounded) m_FallSpeed = 0;
+            return m_Grounded;
+        }
+
+        // Moves freely sideways; vertically it stops on (or steps onto) the solid collider under its centre.
+        public CollisionFlags Move(Vector3 motion)
+        {
+            Transform t = transform;
+            Vector3 start = t.position;
+            Vector3 pos = start + new Vector3(motion.x, 0, motion.z);
+            t.position = pos;
+            Vector3 c = WorldCenter;
+            float half = HalfHeight, bottom = c.y - half, target = bottom + motion.y;
+            RaycastHit hit;
+            m_Flags = CollisionFlags.None;
+            m_Grounded = false;
+            if (Physics.CastFor(this, c, Vector3.down, half + Mathf.Max(0, -motion.y) + 0.01f, out hit) && hit.point.y >= target - 0.01f)
+            {
+                pos.y += hit.point.y - bottom;
+                m_Grounded = true;
+                m_Flags = CollisionFlags.Below;
+            }
+            else
+            {
+                pos.y += motion.y;
+            }
+            t.position = pos;
+            float dt = Time.deltaTime;
+            m_Velocity = dt > 0 ? (pos - start) / dt : Vector3.zero;
+            return m_Flags;
+        }
+    }
+
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody;
+        public bool enableCollision;
+    }
+
+    public class CharacterJoint : Joint
+    {
+    }
+}
