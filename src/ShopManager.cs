@@ -65,7 +65,8 @@ public class ShopManager : Singleton<ShopManager>
     static bool IsDefault(string SKU)
     {
         return SKU == IAPid.defaultLightWeapon.ToString() || SKU == IAPid.defaultHeavyWeapon.ToString() ||
-               SKU == IAPid.defaultMedkit.ToString() || SKU == IAPid.defaultGrenade.ToString();
+               SKU == IAPid.defaultMedkit.ToString() || SKU == IAPid.defaultGrenade.ToString() ||
+               SKU == "scope_" + Weapon.SightType.none || SKU == "scope_" + Weapon.SightType.iron || SKU == "scope_" + Weapon.SightType.optical;
     }
 
     public bool CheckIAP(string SKU)

@@ -61,15 +61,17 @@ namespace UnityEngine
     {
         internal bool started;
 
-        public bool useGUILayout { get; set; }
-
         public static void print(object message) => Debug.Log(message);
 
+        Coroutine lastStarted;
+
+        // Runs a message method (an IEnumerator one as a coroutine); false when there is none.
         internal bool Call(string method)
         {
             System.Reflection.MethodInfo m = Host.FindMessage(GetType(), method, false, null);
             if (m == null) return false;
-            Host.Invoke(this, m, null);
+            var r = Host.Invoke(this, m, null) as IEnumerator;
+            lastStarted = r != null ? Begin(r, method) : null;
             return true;
         }
 
@@ -97,24 +99,19 @@ namespace UnityEngine
             Host.StopCoroutines(this, c => true);
         }
 
+        // An IEnumerator Start runs as a coroutine.
         internal void RunStart()
         {
             started = true;
-            System.Reflection.MethodInfo m = Host.FindMessage(GetType(), "Start", false, null);
-            if (m == null) return;
-            object r = Host.Invoke(this, m, null);
-            if (r is IEnumerator) StartCoroutine((IEnumerator)r);
+            Call("Start");
         }
 
         public Coroutine StartCoroutine(IEnumerator routine) => Begin(routine, null);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            System.Reflection.MethodInfo m = Host.FindMessage(GetType(), methodName, value != null, value);
-            IEnumerator r = m == null ? null : Host.Invoke(this, m, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
-            if (r == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return Begin(r, methodName);
+            if (!Call(methodName)) Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+            return lastStarted;
         }
 
         Coroutine Begin(IEnumerator routine, string methodName)

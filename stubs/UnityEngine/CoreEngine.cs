@@ -160,7 +160,8 @@ namespace UnityEngine
                     MethodInfo m = mb == null || mb.destroyed ? null : FindMessage(mb.GetType(), name, hasValue, value);
                     if (m == null) continue;
                     received = true;
-                    Invoke(mb, m, m.GetParameters().Length == 1 && hasValue ? new[] { value } : null);
+                    var r = Invoke(mb, m, m.GetParameters().Length == 1 && hasValue ? new[] { value } : null) as IEnumerator;
+                    if (r != null) mb.StartCoroutine(r);
                 }
             }
             if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");

@@ -52,15 +52,16 @@ namespace UnityEngine
     {
         public float mass = 1f;
         public bool useGravity = true;
-        public bool isKinematic;
         public float maxAngularVelocity = 7f;
+        bool m_Kinematic, m_Sleeping;
         Vector3 m_Velocity, m_AngularVelocity;
-        bool m_Sleeping;
+
+        public bool isKinematic { get { return m_Kinematic; } set { m_Kinematic = value; m_Sleeping = false; } }
 
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; m_Sleeping = false; } }
         public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = Vector3.ClampMagnitude(value, maxAngularVelocity); m_Sleeping = false; } }
 
-        internal bool Simulated { get { return !isKinematic && !m_Sleeping; } }
+        internal bool Simulated { get { return !m_Kinematic && !m_Sleeping; } }
 
         public void Sleep() { m_Velocity = Vector3.zero; m_AngularVelocity = Vector3.zero; m_Sleeping = true; }
 
@@ -219,13 +220,13 @@ namespace UnityEngine
                 int layer = c.gameObject.layer;
                 if ((layerMask & (1 << layer)) == 0) continue;
                 if (self != null && (IsUnder(c.transform, self.transform) || GetIgnoreLayerCollision(layer, self.gameObject.layer))) continue;
-                Vector3 m = origin - c.WorldCenter;
-                float br = c.BoundRadius, proj = Vector3.Dot(m, d);
+                Shape sh = c.GetShape();
+                Vector3 m = origin - sh.c;
+                float br = sh.Bound, proj = Vector3.Dot(m, d), t;
                 if (m.sqrMagnitude - proj * proj > br * br + 1e-4f) continue;
-                float t;
-                if (c.Contains(origin) || !c.IntersectRay(origin, d, out t) || t > maxDistance) continue;
+                if (sh.Contains(origin) || !sh.IntersectRay(origin, d, out t) || t > maxDistance) continue;
                 Vector3 p = origin + d * t;
-                if (!found || t < hit.distance) { hit = new RaycastHit(p, c.NormalAt(p), t, c); found = true; }
+                if (!found || t < hit.distance) { hit = new RaycastHit(p, sh.NormalAt(p), t, c); found = true; }
             }
             return found;
         }
@@ -236,8 +237,9 @@ namespace UnityEngine
             foreach (Collider c in s_Colliders)
             {
                 if (c.destroyed || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                float r = radius + c.Inflate;
-                if ((c.ClosestCore(position) - position).sqrMagnitude <= r * r) found.Add(c);
+                Shape sh = c.GetShape();
+                float r = radius + sh.r;
+                if ((sh.ClosestCore(position) - position).sqrMagnitude <= r * r) found.Add(c);
             }
             return found.ToArray();
         }
@@ -246,22 +248,6 @@ namespace UnityEngine
         {
             for (; t != null; t = t.parent) if (t == root) return true;
             return false;
-        }
-
-        static bool Overlaps(Collider a, Collider b)
-        {
-            float br = a.BoundRadius + b.BoundRadius;
-            if ((a.WorldCenter - b.WorldCenter).sqrMagnitude > br * br) return false;
-            if (a is BoxCollider && b is BoxCollider) return BoxCollider.Overlap((BoxCollider)a, (BoxCollider)b);
-            // Closest points of the two convex cores by alternating projection.
-            Vector3 p = a.WorldCenter, q = p;
-            for (int i = 0; i < 8; i++)
-            {
-                q = b.ClosestCore(p);
-                p = a.ClosestCore(q);
-            }
-            float r = a.Inflate + b.Inflate;
-            return (p - q).sqrMagnitude <= r * r;
         }
 
         static bool HasBody(Collider c)
@@ -296,18 +282,23 @@ namespace UnityEngine
         static void UpdateTriggers()
         {
             Collider[] all = s_Colliders.ToArray();
-            bool[] body = new bool[all.Length];
-            for (int i = 0; i < all.Length; i++) body[i] = HasBody(all[i]);
+            int n = all.Length;
+            Shape[] shape = new Shape[n];
+            bool[] body = new bool[n];
+            for (int i = 0; i < n; i++)
+            {
+                shape[i] = all[i].GetShape();
+                body[i] = HasBody(all[i]);
+            }
             List<Pair> now = new List<Pair>();
             HashSet<Pair> nowSet = new HashSet<Pair>();
-            for (int i = 0; i < all.Length; i++)
+            for (int i = 0; i < n; i++)
             {
                 if (!all[i].isTrigger) continue;
-                for (int j = 0; j < all.Length; j++)
+                for (int j = 0; j < n; j++)
                 {
-                    if (i == j || (all[j].isTrigger && j < i) || (!body[i] && !body[j])) continue;
+                    if (i == j || (all[j].isTrigger && j < i) || (!body[i] && !body[j]) || !Shape.Overlap(shape[i], shape[j])) continue;
                     if (GetIgnoreLayerCollision(all[i].gameObject.layer, all[j].gameObject.layer)) continue;
-                    if (!Overlaps(all[i], all[j])) continue;
                     Pair p = new Pair(all[i], all[j]);
                     if (nowSet.Add(p)) now.Add(p);
                 }
@@ -321,12 +312,23 @@ namespace UnityEngine
                 Notify(p.a, "OnTriggerExit", p.b);
                 Notify(p.b, "OnTriggerExit", p.a);
             }
+            // A pair that a message has just broken up (deactivated, disabled) sends nothing more.
             foreach (Pair p in enters)
             {
-                if (!s_PairSet.Contains(p)) continue;
-                Notify(p.a, "OnTriggerEnter", p.b);
+                if (s_PairSet.Contains(p)) Notify(p.a, "OnTriggerEnter", p.b);
                 if (s_PairSet.Contains(p)) Notify(p.b, "OnTriggerEnter", p.a);
             }
+        }
+
+        static int FirstContact(Shape[] own, List<Shape> others, Vector3 offset)
+        {
+            for (int a = 0; a < own.Length; a++)
+            {
+                Shape s = own[a];
+                s.c += offset;
+                for (int b = 0; b < others.Count; b++) if (Shape.Overlap(s, others[b])) return a * others.Count + b;
+            }
+            return -1;
         }
 
         static int Depth(Transform t)
@@ -344,12 +346,15 @@ namespace UnityEngine
             return false;
         }
 
-        // Non-kinematic bodies fall and move; one touching a new solid collider stops and both sides get OnCollisionEnter.
+        // Non-kinematic bodies fall and move; one touching a new solid collider stops and both sides get
+        // OnCollisionEnter; one that stays on the same collider goes to sleep.
         static void MoveBodies(float dt)
         {
             List<Rigidbody> bodies = s_Bodies.FindAll(b => b.Simulated);
             if (bodies.Count == 0) return;
             bodies.Sort((x, y) => Depth(x.transform).CompareTo(Depth(y.transform)));
+            List<Collider> solids = s_Colliders.FindAll(c => !c.isTrigger && !c.destroyed);
+            List<Rigidbody> owners = solids.ConvertAll(c => c.attachedRigidbody);
             Vector3[] pos = new Vector3[bodies.Count];
             Quaternion[] rot = new Quaternion[bodies.Count];
             for (int i = 0; i < bodies.Count; i++) { pos[i] = bodies[i].transform.position; rot[i] = bodies[i].transform.rotation; }
@@ -364,45 +369,48 @@ namespace UnityEngine
                 if (b.useGravity) b.velocity += s_Gravity * dt;
                 Vector3 move = b.velocity * dt;
                 List<Collider> own = new List<Collider>(), others = new List<Collider>();
-                foreach (Collider c in s_Colliders)
+                List<Shape> otherShapes = new List<Shape>();
+                float reach = move.magnitude, size = float.PositiveInfinity;
+                for (int k = 0; k < solids.Count; k++)
                 {
-                    if (c.destroyed || c.isTrigger) continue;
-                    Rigidbody cb = c.attachedRigidbody;
-                    if (cb == b) own.Add(c);
-                    else if (!Linked(b, cb)) others.Add(c);
+                    if (owners[k] != b) continue;
+                    Shape sh = solids[k].GetShape();
+                    own.Add(solids[k]);
+                    reach = Mathf.Max(reach, Vector3.Distance(sh.c, pos[i]) + sh.Bound + move.magnitude);
+                    size = Mathf.Min(size, sh.Bound);
+                }
+                Shape[] ownShapes = own.ConvertAll(c => c.GetShape()).ToArray();
+                for (int k = 0; k < solids.Count && own.Count > 0; k++)
+                {
+                    Collider o = solids[k];
+                    if (owners[k] == b || Linked(b, owners[k])) continue;
+                    Shape os = o.GetShape();
+                    if (Vector3.Distance(os.c, pos[i]) > reach + os.Bound) continue;
+                    // Colliders it already overlaps do not stop it (as a ray that starts inside).
+                    bool skip = false;
+                    for (int m = 0; m < own.Count && !skip; m++) skip = GetIgnoreLayerCollision(own[m].gameObject.layer, o.gameObject.layer) || Shape.Overlap(ownShapes[m], os);
+                    if (!skip) { others.Add(o); otherShapes.Add(os); }
                 }
                 Collider hitOwn = null, hitOther = null;
-                if (own.Count > 0 && move.sqrMagnitude > 0)
+                int steps = others.Count == 0 ? 1 : Mathf.Clamp(Mathf.CeilToInt(move.magnitude / Mathf.Max(0.02f, size * 0.5f)), 1, 200);
+                Vector3 from = pos[i];
+                for (int k = 1; k <= steps && hitOther == null; k++)
                 {
-                    // Colliders it already overlaps do not stop it (as a ray that starts inside).
-                    others.RemoveAll(o => own.Exists(c => GetIgnoreLayerCollision(c.gameObject.layer, o.gameObject.layer) || Overlaps(c, o)));
-                    float size = float.PositiveInfinity;
-                    foreach (Collider c in own) size = Mathf.Min(size, c.BoundRadius);
-                    int steps = Mathf.Clamp(Mathf.CeilToInt(move.magnitude / Mathf.Max(0.02f, size * 0.5f)), 1, 200);
-                    for (int k = 1; k <= steps && hitOther == null; k++)
+                    // Others stay put while it moves, so its own shapes just shift.
+                    Vector3 prev = from + move * ((float)(k - 1) / steps), next = from + move * ((float)k / steps);
+                    int hit = FirstContact(ownShapes, otherShapes, next - from);
+                    if (hit < 0) continue;
+                    hitOther = others[hit % others.Count];
+                    hitOwn = own[hit / others.Count];
+                    // Closes in on the touching point, so a resting body keeps touching the same collider.
+                    for (int n = 0; n < 10; n++)
                     {
-                        Vector3 prev = t.position;
-                        t.position = pos[i] + move * ((float)k / steps);
-                        foreach (Collider c in own)
-                        {
-                            hitOther = others.Find(o => Overlaps(c, o));
-                            if (hitOther != null) { hitOwn = c; break; }
-                        }
-                        if (hitOther == null) continue;
-                        // Closes in on the touching point, so a resting body keeps touching the same collider.
-                        Vector3 hi = t.position;
-                        for (int n = 0; n < 10; n++)
-                        {
-                            t.position = (prev + hi) * 0.5f;
-                            if (own.Exists(c => others.Exists(o => Overlaps(c, o)))) hi = t.position; else prev = t.position;
-                        }
-                        t.position = prev;
+                        Vector3 mid = (prev + next) * 0.5f;
+                        if (FirstContact(ownShapes, otherShapes, mid - from) >= 0) next = mid; else prev = mid;
                     }
+                    t.position = prev;
                 }
-                else
-                {
-                    t.position = pos[i] + move;
-                }
+                if (hitOther == null) t.position = from + move;
                 List<Collider> contacts;
                 if (!s_Contacts.TryGetValue(b, out contacts)) s_Contacts[b] = contacts = new List<Collider>();
                 if (hitOther == null)
@@ -415,10 +423,13 @@ namespace UnityEngine
                 Vector3 v = b.velocity;
                 b.velocity = Vector3.zero;
                 b.angularVelocity = Vector3.zero;
-                bool fresh = !contacts.Contains(hitOther);
+                if (contacts.Contains(hitOther))
+                {
+                    b.Sleep();
+                    continue;
+                }
                 contacts.Clear();
                 contacts.Add(hitOther);
-                if (!fresh) continue;
                 Collider mine = hitOwn, theirs = hitOther;
                 Rigidbody theirBody = theirs.attachedRigidbody;
                 events.Add(() =>

@@ -47,24 +47,8 @@ namespace UnityEngine
         internal override void OnEngineEnable() { Physics.SetLive(this, true); }
         internal override void OnEngineDisable() { Physics.SetLive(this, false); }
 
-        // Shape: a core (point, upright segment or box) grown by a radius.
-        internal abstract Vector3 WorldCenter { get; }
-        internal abstract float Inflate { get; }
-        internal abstract float BoundRadius { get; }
-        internal abstract Vector3 ClosestCore(Vector3 p);
-        internal abstract bool IntersectRay(Vector3 o, Vector3 d, out float t);
-
-        internal virtual bool Contains(Vector3 p)
-        {
-            float r = Inflate;
-            return (ClosestCore(p) - p).sqrMagnitude < r * r;
-        }
-
-        internal virtual Vector3 NormalAt(Vector3 p)
-        {
-            Vector3 n = p - ClosestCore(p);
-            return n.sqrMagnitude > 1e-12f ? n.normalized : Vector3.up;
-        }
+        // The world-space shape, taken once per query.
+        internal abstract Shape GetShape();
 
         internal Vector3 WorldPoint(Vector3 local)
         {
@@ -75,63 +59,40 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 s = Vector3.one;
-                for (Transform t = transform; t != null; t = t.parent) s = Vector3.Scale(s, t.localScale);
+                Vector3 s = transform.lossyScale;
                 return new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
             }
         }
-
-        internal static bool RaySphere(Vector3 o, Vector3 d, Vector3 c, float r, out float t)
-        {
-            t = 0;
-            Vector3 m = o - c;
-            float b = Vector3.Dot(m, d), cc = Vector3.Dot(m, m) - r * r;
-            if (cc > 0 && b > 0) return false;
-            float disc = b * b - cc;
-            if (disc < 0) return false;
-            t = Mathf.Max(0, -b - Mathf.Sqrt(disc));
-            return true;
-        }
     }
 
-    public class SphereCollider : Collider
+    // An upright segment of half length h grown by radius r (a sphere when h = 0), or an axis-aligned box.
+    internal struct Shape
     {
-        public Vector3 center;
-        public float radius = 0.5f;
+        public bool box;
+        public Vector3 c, e;
+        public float r, h;
 
-        internal override Vector3 WorldCenter { get { return WorldPoint(center); } }
-        internal override float Inflate { get { Vector3 s = WorldScale; return radius * Mathf.Max(s.x, Mathf.Max(s.y, s.z)); } }
-        internal override float BoundRadius { get { return Inflate; } }
-        internal override Vector3 ClosestCore(Vector3 p) { return WorldCenter; }
-        internal override bool IntersectRay(Vector3 o, Vector3 d, out float t) { return RaySphere(o, d, WorldCenter, Inflate, out t); }
-    }
+        public float Bound { get { return box ? e.magnitude : h + r; } }
 
-    public class BoxCollider : Collider
-    {
-        public Vector3 center;
-        public Vector3 size = Vector3.one;
-
-        internal override Vector3 WorldCenter { get { return WorldPoint(center); } }
-        internal Vector3 Extents { get { return Vector3.Scale(new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)), WorldScale) * 0.5f; } }
-        internal override float Inflate { get { return 0; } }
-        internal override float BoundRadius { get { return Extents.magnitude; } }
-
-        internal override Vector3 ClosestCore(Vector3 p)
+        public Vector3 ClosestCore(Vector3 p)
         {
-            Vector3 c = WorldCenter, e = Extents;
-            return new Vector3(Mathf.Clamp(p.x, c.x - e.x, c.x + e.x), Mathf.Clamp(p.y, c.y - e.y, c.y + e.y), Mathf.Clamp(p.z, c.z - e.z, c.z + e.z));
+            if (box) return new Vector3(Mathf.Clamp(p.x, c.x - e.x, c.x + e.x), Mathf.Clamp(p.y, c.y - e.y, c.y + e.y), Mathf.Clamp(p.z, c.z - e.z, c.z + e.z));
+            return new Vector3(c.x, Mathf.Clamp(p.y, c.y - h, c.y + h), c.z);
         }
 
-        internal override bool Contains(Vector3 p)
+        public bool Contains(Vector3 p)
         {
-            Vector3 d = p - WorldCenter, e = Extents;
-            return Mathf.Abs(d.x) < e.x && Mathf.Abs(d.y) < e.y && Mathf.Abs(d.z) < e.z;
+            Vector3 d = p - c;
+            if (box) return Mathf.Abs(d.x) < e.x && Mathf.Abs(d.y) < e.y && Mathf.Abs(d.z) < e.z;
+            return (ClosestCore(p) - p).sqrMagnitude < r * r;
         }
 
-        internal override Vector3 NormalAt(Vector3 p)
+        public Vector3 NormalAt(Vector3 p)
         {
-            // The face the point lies on: the axis where it is relatively farthest out.
-            Vector3 d = p - WorldCenter, e = Extents;
+            Vector3 d = p - ClosestCore(p);
+            if (!box) return d.sqrMagnitude > 1e-12f ? d.normalized : Vector3.up;
+            // A box face: the axis where the point is relatively farthest out.
+            d = p - c;
             float rx = Ratio(d.x, e.x), ry = Ratio(d.y, e.y), rz = Ratio(d.z, e.z);
             if (rx >= ry && rx >= rz) return new Vector3(Mathf.Sign(d.x), 0, 0);
             return ry >= rz ? new Vector3(0, Mathf.Sign(d.y), 0) : new Vector3(0, 0, Mathf.Sign(d.z));
@@ -139,14 +100,35 @@ namespace UnityEngine
 
         static float Ratio(float d, float e) { return e > 1e-6f ? Mathf.Abs(d) / e : 1; }
 
-        internal override bool IntersectRay(Vector3 o, Vector3 d, out float t)
+        // Distance along the unit direction d to the surface, for a ray starting outside.
+        public bool IntersectRay(Vector3 o, Vector3 d, out float t)
         {
-            Vector3 c = WorldCenter, e = Extents;
-            float tmin = 0, tmax = float.PositiveInfinity;
-            t = 0;
-            if (!Slab(o.x, d.x, c.x, e.x, ref tmin, ref tmax) || !Slab(o.y, d.y, c.y, e.y, ref tmin, ref tmax) || !Slab(o.z, d.z, c.z, e.z, ref tmin, ref tmax)) return false;
-            t = tmin;
-            return true;
+            if (box)
+            {
+                float tmin = 0, tmax = float.PositiveInfinity;
+                t = 0;
+                if (!Slab(o.x, d.x, c.x, e.x, ref tmin, ref tmax) || !Slab(o.y, d.y, c.y, e.y, ref tmin, ref tmax) || !Slab(o.z, d.z, c.z, e.z, ref tmin, ref tmax)) return false;
+                t = tmin;
+                return true;
+            }
+            float tt;
+            bool hit = false;
+            t = float.PositiveInfinity;
+            if (RaySphere(o, d, c + Vector3.up * h, r, out tt)) { t = tt; hit = true; }
+            if (h > 0 && RaySphere(o, d, c - Vector3.up * h, r, out tt) && tt < t) { t = tt; hit = true; }
+            float a = d.x * d.x + d.z * d.z;
+            if (h > 0 && a > 1e-12f)
+            {
+                float ox = o.x - c.x, oz = o.z - c.z;
+                float b = ox * d.x + oz * d.z, cc = ox * ox + oz * oz - r * r, disc = b * b - a * cc;
+                if (disc >= 0)
+                {
+                    tt = (-b - Mathf.Sqrt(disc)) / a;
+                    float y = o.y + d.y * tt - c.y;
+                    if (tt >= 0 && y >= -h && y <= h && tt < t) { t = tt; hit = true; }
+                }
+            }
+            return hit;
         }
 
         static bool Slab(float o, float d, float c, float e, ref float tmin, ref float tmax)
@@ -158,10 +140,60 @@ namespace UnityEngine
             return tmin <= tmax;
         }
 
-        internal static bool Overlap(BoxCollider a, BoxCollider b)
+        static bool RaySphere(Vector3 o, Vector3 d, Vector3 c, float r, out float t)
         {
-            Vector3 d = a.WorldCenter - b.WorldCenter, e = a.Extents + b.Extents;
-            return Mathf.Abs(d.x) <= e.x && Mathf.Abs(d.y) <= e.y && Mathf.Abs(d.z) <= e.z;
+            t = 0;
+            Vector3 m = o - c;
+            float b = Vector3.Dot(m, d), cc = Vector3.Dot(m, m) - r * r;
+            if (cc > 0 && b > 0) return false;
+            float disc = b * b - cc;
+            if (disc < 0) return false;
+            t = Mathf.Max(0, -b - Mathf.Sqrt(disc));
+            return true;
+        }
+
+        public static bool Overlap(Shape a, Shape b)
+        {
+            float br = a.Bound + b.Bound;
+            if ((a.c - b.c).sqrMagnitude > br * br) return false;
+            if (a.box && b.box)
+            {
+                Vector3 d = a.c - b.c, e = a.e + b.e;
+                return Mathf.Abs(d.x) <= e.x && Mathf.Abs(d.y) <= e.y && Mathf.Abs(d.z) <= e.z;
+            }
+            // Closest points of the two convex cores by alternating projection.
+            Vector3 p = a.c, q = p;
+            for (int i = 0; i < 8; i++)
+            {
+                q = b.ClosestCore(p);
+                p = a.ClosestCore(q);
+            }
+            float rr = a.r + b.r;
+            return (p - q).sqrMagnitude <= rr * rr;
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+
+        internal override Shape GetShape()
+        {
+            Vector3 s = WorldScale;
+            return new Shape { c = WorldPoint(center), r = radius * Mathf.Max(s.x, Mathf.Max(s.y, s.z)) };
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+
+        internal override Shape GetShape()
+        {
+            Vector3 e = Vector3.Scale(new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)), WorldScale) * 0.5f;
+            return new Shape { box = true, c = WorldPoint(center), e = e };
         }
     }
 
@@ -183,39 +215,11 @@ namespace UnityEngine
         public Vector3 velocity { get { return m_Velocity; } }
         public CollisionFlags collisionFlags { get { return m_Flags; } }
 
-        internal override Vector3 WorldCenter { get { return transform.position + transform.rotation * Vector3.Scale(center, WorldScale); } }
-        internal override float Inflate { get { Vector3 s = WorldScale; return radius * Mathf.Max(s.x, s.z); } }
-        float HalfHeight { get { return Mathf.Max(height * WorldScale.y * 0.5f, Inflate); } }
-        internal override float BoundRadius { get { return HalfHeight; } }
-
-        internal override Vector3 ClosestCore(Vector3 p)
+        internal override Shape GetShape()
         {
-            Vector3 c = WorldCenter;
-            float h = HalfHeight - Inflate;
-            return new Vector3(c.x, Mathf.Clamp(p.y, c.y - h, c.y + h), c.z);
-        }
-
-        internal override bool IntersectRay(Vector3 o, Vector3 d, out float t)
-        {
-            Vector3 c = WorldCenter;
-            float r = Inflate, h = HalfHeight - r, tt;
-            bool hit = false;
-            t = float.PositiveInfinity;
-            if (RaySphere(o, d, c + Vector3.up * h, r, out tt)) { t = tt; hit = true; }
-            if (RaySphere(o, d, c - Vector3.up * h, r, out tt) && tt < t) { t = tt; hit = true; }
-            float a = d.x * d.x + d.z * d.z;
-            if (a > 1e-12f)
-            {
-                float ox = o.x - c.x, oz = o.z - c.z;
-                float b = ox * d.x + oz * d.z, cc = ox * ox + oz * oz - r * r, disc = b * b - a * cc;
-                if (disc >= 0)
-                {
-                    tt = (-b - Mathf.Sqrt(disc)) / a;
-                    float y = o.y + d.y * tt - c.y;
-                    if (tt >= 0 && y >= -h && y <= h && tt < t) { t = tt; hit = true; }
-                }
-            }
-            return hit;
+            Vector3 s = WorldScale;
+            float r = radius * Mathf.Max(s.x, s.z), half = Mathf.Max(height * s.y * 0.5f, r);
+            return new Shape { c = WorldPoint(center), r = r, h = half - r };
         }
 
         public bool SimpleMove(Vector3 speed)
@@ -234,8 +238,9 @@ namespace UnityEngine
             Vector3 start = t.position;
             Vector3 pos = start + new Vector3(motion.x, 0, motion.z);
             t.position = pos;
-            Vector3 c = WorldCenter;
-            float half = HalfHeight, bottom = c.y - half, target = bottom + motion.y;
+            Shape sh = GetShape();
+            Vector3 c = sh.c;
+            float half = sh.h + sh.r, bottom = c.y - half, target = bottom + motion.y;
             RaycastHit hit;
             m_Flags = CollisionFlags.None;
             m_Grounded = false;
