@@ -44,6 +44,7 @@ namespace Example
             sounds.Clips = new List<AudioClip> { Prefabs.Clip("terminal_beep") };
             player.AddComponent<DamageRedirect>().Receiver = cam;
 
+            // The gun camera shows the weapons: it bobs with the walk and dips on a weapon change.
             GameObject gun = B.Obj("Gun Camera", cam.transform, Vector3.zero, "GunCamera");
             gun.AddComponent<Camera>();
             HandBobbing bob = gun.AddComponent<HandBobbing>();
@@ -57,7 +58,7 @@ namespace Example
             nav.speed = 5f;
             nav.Arrow = Prefabs.Mesh("Arrow", nav.transform, Vector3.zero);
 
-            Prefabs.Mesh("PlayerMark", player.transform, Vector3.zero).AddComponent<RadarMark>().Fadeout = false;
+            Prefabs.Mesh("PlayerMark", player.transform, new Vector3(0f, 1.5f, 0f)).AddComponent<RadarMark>().Fadeout = false;
 
             radarCamera = B.Obj("Radar Camera", player.transform, new Vector3(0f, 20f, 0f), "RadarCamera");
             radarCamera.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
@@ -108,7 +109,7 @@ namespace Example
             human.MedkitUse = B.Button("Medkit", game, human, "UseMedkit");
             B.Ui("JoystickMove", game).tag = "JoystickMove";
             B.Button("Pause", game, manager, "_PauseShow");
-            B.Ui("Tip", game).AddComponent<HdeOnTimer>().timer = 3f;
+            B.Text("Tip", game, "Get ready").gameObject.AddComponent<HdeOnTimer>().timer = 3f;
 
             UIData data = ui.gameObject.AddComponent<UIData>();
             data.Player = human;

@@ -6,10 +6,10 @@ using P = Example.Prefabs;
 namespace Example
 {
     /// <summary>
-    /// The level scenes and the level list. Every level is one corridor along +Z between two walls: the
-    /// player starts at the origin facing the corridor; collectables, a rotating door, a barricade in
-    /// the left wall, a scripted terminal, a bystander and an elevator follow; spawn points wait
-    /// behind the walls, out of sight, for the player's active area.
+    /// The level scenes and the level list. Every level is one corridor along +Z between two walls: from
+    /// the origin on, collectables, a rotating door, a barricade in the left wall, a scripted terminal, a
+    /// bystander and an elevator; spawn points wait behind the walls, out of sight, for the player's
+    /// active area.
     /// </summary>
     public static class LevelScenes
     {
@@ -20,7 +20,7 @@ namespace Example
             {
                 Entry("Hospital", "Level_Story", 4000, "1 2", 1),
                 Entry("Parking", "Level_Kill", 2101, "2", 2),
-                Entry("Subway", "Level_Timed", 1111, "3", -1),
+                Entry("Subway", "Level_Timed", 1121, "3", -1),
                 Entry("Arena", "Level_Arena", 3000, "", -1)
             };
         }
@@ -33,7 +33,7 @@ namespace Example
         /// <summary>Every step kind once at least; waits for dialogues, goals and the terminal; three checkpoints.</summary>
         public static void BuildStory()
         {
-            ScriptEditor script = Level(true);
+            ScriptEditor script = Level(true, 0);
             foreach (string c in new[] { "Checkpoint_A,14", "Checkpoint_B,26", "Checkpoint_C,34", "Exit,40" })
             {
                 Build.Obj(c.Split(',')[0], null, new Vector3(0, 1, float.Parse(c.Split(',')[1])));
@@ -45,46 +45,52 @@ namespace Example
                 M.EnableInteraction, "Terminal", M.ShowInteractTip, "", M.WaitForAction, "", M.DisableInteraction, "Terminal",
                 M.DestroyObject, "Debris", M.Checkpoint2, "Checkpoint_B", M.ShowSilenceTip, "", M.SpawnCivillianZombie, "SP_Script_2",
                 M.ShowDialogue, "1", M.GoToAIAgent, "Survivor", M.Kill, "Survivor", M.StopSpawn, "", M.Checkpoint3, "Checkpoint_C",
-                M.SpawnWorkerZombie, "SP_Script_3", M.SpawnOfficeZombie, "SP_Script_4", M.SpawnHomelessZombie, "SP_Script_3",
+                M.ShowDialogue, "2", M.SpawnWorkerZombie, "SP_Script_3", M.SpawnOfficeZombie, "SP_Script_4", M.SpawnHomelessZombie, "SP_Script_3",
                 M.SpawnMilitaryZombie, "SP_Script_4", M.SpawnPoliceZombie, "SP_Script_1", M.SpawnRandomZombie, "SP_Script_3",
-                M.ArenaOn, "", M.OpenDoor, "Elevator", M.ShowDialogue, "2", M.GoTo, "Exit", M.ArenaOff, "", M.EndOfLevel, "");
+                M.ArenaOn, "", M.OpenDoor, "Elevator", M.GoTo, "Exit", M.ArenaOff, "", M.EndOfLevel, "");
             Line(script, Dialogue.Actors.Radio, "Anyone there? Get to the elevator at the end of the ward.");
             Line(script, Dialogue.Actors.Survivor, "Over here! Help me!");
             Line(script, Dialogue.Actors.Player, "Too late for him. Hold on until the elevator comes.");
         }
 
+        /// <summary>Kill and time goals: the player loads behind the start, out of the spawn points' reach, and is sent to the goal's start point.</summary>
         public static void BuildKill()
         {
-            Goal();
+            Goal(-22);
         }
 
         public static void BuildTimed()
         {
-            Goal();
+            Goal(-22);
         }
 
         /// <summary>The endless arena: ObjectiveManager starts the spawning and the waves; the barricade starts broken.</summary>
         public static void BuildArena()
         {
-            Goal();
+            Goal(0);
         }
 
         /// <summary>Goal levels: ObjectiveManager gives the goal; the script spawns, and the terminal opens the office door.</summary>
-        static void Goal()
+        static void Goal(float start)
         {
-            Steps(Level(false), M.ShowFireTip, "", M.StartSpawn, "", M.WaitForAction, "", M.OpenDoor, "Door_Office");
+            Steps(Level(false, start), M.ShowFireTip, "", M.StartSpawn, "", M.WaitForAction, "", M.OpenDoor, "Door_Office");
         }
 
         /// <summary>What every level holds; the script editor comes last, so the objects it steps on are set up first.</summary>
-        static ScriptEditor Level(bool story)
+        static ScriptEditor Level(bool story, float start)
         {
             Box("Ground", null, new Vector3(0, -0.5f, 20), new Vector3(100, 1, 120));
             Box("Wall_Left", null, new Vector3(-6, 2, 20), new Vector3(0.5f, 4, 50));
             Box("Wall_Right", null, new Vector3(6, 2, 20), new Vector3(0.5f, 4, 50));
             Build.Obj("Blackout");
-            Build.Obj("LoadGameplay", null, new Vector3(0, 1.5f, 0)).AddComponent<LoadGameplayComponent>();
+            Build.Obj("LoadGameplay", null, new Vector3(0, 1.5f, start)).AddComponent<LoadGameplayComponent>();
             Build.Obj("StartPoint_0", null, new Vector3(0, 1, 8), "StartPoint");
             Build.Obj("StartPoint_1", null, new Vector3(0, 1, 16), "StartPoint");
+            if (start < 0)
+            {
+                // Where the goal levels load, beyond the active area's reach of any spawn point: the timed level starts here.
+                Build.Obj("StartPoint_2", null, new Vector3(0, 1, start), "StartPoint");
+            }
             for (int i = 0; i < 6; i++)
             {
                 Spawn("SpawnPoint_L" + i, new Vector3(-15, 0, i * 3));
@@ -113,8 +119,8 @@ namespace Example
 
             InteractionTarget_Door_Slide lift = Door<InteractionTarget_Door_Slide>("Elevator", 38, "Doors");
             lift.CallDelay = 5;
-            P.Mesh("DoorLeft", lift.transform.FindChild("Doors"), new Vector3(-0.5f, 1, 0), "Elevator");
-            P.Mesh("DoorRight", lift.transform.FindChild("Doors"), new Vector3(0.5f, 1, 0), "Elevator");
+            P.Mesh("DoorLeft", lift.transform.FindChild("Doors"), new Vector3(-0.5f, 0.1f, 0), "Elevator");
+            P.Mesh("DoorRight", lift.transform.FindChild("Doors"), new Vector3(0.5f, 0.1f, 0), "Elevator");
 
             // The barricade fills a window in the left wall; its trigger reaches the corridor, so both
             // the player and zombies coming through the window touch it.
@@ -125,6 +131,7 @@ namespace Example
             barricade.Full = P.Mesh("Full", bar.transform, new Vector3(0, 0.75f, 0), "Wood");
             P.Solid(barricade.Full, Vector3.zero, new Vector3(1, 1.5f, 3), "Wood");
             barricade.Half = P.Mesh("Half", bar.transform, new Vector3(0, 0.4f, 0), "Wood");
+            P.Solid(barricade.Half, Vector3.zero, new Vector3(1, 0.8f, 3), "Wood");
             barricade.Destroyed = P.Mesh("Destroyed", bar.transform, Vector3.zero, "Wood");
             P.Mesh("RadarMark", bar.transform, new Vector3(0, 3, 0), "Radar_Barricade").AddComponent<RadarMark>();
             P.Mesh("Sign", bar.transform, new Vector3(2, 2.5f, 0), "Sign").AddComponent<Billboard>();

@@ -253,11 +253,11 @@ namespace Example
                 audio.Clips.Add(Clip(clip, 2f));
             }
 
-            // Heights: body sphere 0.35..1.35, arms reaching forward at 1.25, head 1.41..1.65, lower legs 0..0.4
-            // (times ~1.04 once pooled), so a level shot from the player's eyes (1.6 m) is a head shot.
+            // Heights: body sphere 0.35..1.35, arms reaching forward at 1.25, head 1.33..1.57, lower legs 0..0.4
+            // (times 1.0..1.08 once pooled), so a level shot from the player's eyes (~1.5 m) is a head shot.
             Transform hips = Bone("Hips", Build.Obj("Reference", Build.Obj("master", go.transform).transform).transform, new Vector3(0, 0.85f, 0), Vector3.zero, new Vector3(0.35f, 0.25f, 0.25f));
             Transform spine2 = Build.Obj("Spine2", Build.Obj("Spine1", Build.Obj("Spine", hips, new Vector3(0, 0.1f, 0)).transform, new Vector3(0, 0.1f, 0)).transform, new Vector3(0, 0.15f, 0)).transform;
-            Transform head = Bone("Head", Build.Obj("Neck", spine2, new Vector3(0, 0.15f, 0)).transform, new Vector3(0, 0.1f, 0), new Vector3(0, 0.08f, 0), new Vector3(0.12f, 0f, 0f));
+            Transform head = Bone("Head", Build.Obj("Neck", spine2, new Vector3(0, 0.1f, 0)).transform, new Vector3(0, 0.1f, 0), new Vector3(0, 0.05f, 0), new Vector3(0.12f, 0f, 0f));
             Transform hairs = Build.Obj("Hairs", head, new Vector3(0, 0.15f, 0)).transform;
             hairs.gameObject.AddComponent<RandomHairs>();
             Mesh("Sphere001", Build.Obj("pumpkin", hairs).transform, Vector3.zero, "Hair_Pumpkin");

@@ -109,7 +109,7 @@ namespace UnityEngine
                 t = 0;
                 if (!Slab(o.x, d.x, c.x, e.x, ref tmin, ref tmax) || !Slab(o.y, d.y, c.y, e.y, ref tmin, ref tmax) || !Slab(o.z, d.z, c.z, e.z, ref tmin, ref tmax)) return false;
                 t = tmin;
-                return true;
+                return tmax > 0;
             }
             float tt;
             bool hit = false;
@@ -145,7 +145,7 @@ namespace UnityEngine
             t = 0;
             Vector3 m = o - c;
             float b = Vector3.Dot(m, d), cc = Vector3.Dot(m, m) - r * r;
-            if (cc > 0 && b > 0) return false;
+            if (cc >= 0 && b >= 0) return false; // outside or on the surface, going away
             float disc = b * b - cc;
             if (disc < 0) return false;
             t = Mathf.Max(0, -b - Mathf.Sqrt(disc));
