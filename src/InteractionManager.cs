@@ -142,16 +142,15 @@ public class InteractionManager : SingletonTemporary<InteractionManager> {
             // Squared distance avoids a square root; the 9000 limit is therefore about 95 units.
             float tryThis = Vector3.SqrMagnitude(Camera.main.transform.position - Targets[i].receiver.gameObject.transform.position);
             if ((tryThis < minDist) && (Targets[i].receiver.Interactable)) {
-                CurrentTarget = Targets[i].receiver;
                 index = i;
                 minDist = tryThis;
             }
         }
         if (index >= 0) {
-            // CurrentTarget was already overwritten in the loop, so this comparison only sees the
-            // new target.
+            // A hold on the previous target is dropped before the nearer one takes the button.
             if ((CurrentTarget != Targets[index].receiver) && (wait))
                 Drop();
+            CurrentTarget = Targets[index].receiver;
             button.gameObject.SetActive(true);
             TimeToFill = Targets[index].timer;
             Description.text = Targets[index].description;

@@ -70,9 +70,10 @@ namespace UnityEngine
             QualitySettings.Reset();
         }
 
-        // Wipes every object, scene, resource, setting and pref; tests register theirs again.
+        // Wipes every object (they read as destroyed), scene, resource, setting and pref; tests register theirs again.
         public static void Reset()
         {
+            foreach (Object o in Resources.FindObjectsOfTypeAll<Object>()) o.destroyed = true;
             Init();
             Physics.Reset();
         }
