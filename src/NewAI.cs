@@ -452,7 +452,7 @@ public class NewAI : Singleton<NewAI>
             AI_Agent t = target.GetComponent<AI_Agent>();
             foreach (Collider c in Physics.OverlapSphere(Unit.transform.position + Vector3.up, Brain.AttackDistance))
             {
-                if (c.gameObject == target || (t != null && c.GetComponentInParent<AI_Agent>() == t))
+                if (!c.isTrigger && (c.gameObject == target || (t != null && c.GetComponentInParent<AI_Agent>() == t)))
                 {
                     return true;
                 }

@@ -43,7 +43,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
     }
 
     // PlayerPrefs with a keyed check: a hash of key, value and a secret is kept under key + CheckSuffix.
-    // Reading a value whose check fails (edited outside the game) raises onAlterationDetected.
+    // Reading a value whose check fails (edited outside the game) raises onAlterationDetected, once: the value is then signed as it is.
     public static class ObscuredPrefs
     {
         public const string CheckSuffix = "#check";
@@ -71,6 +71,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             if (PlayerPrefs.GetString(key + CheckSuffix, "") != Hash(key, Str(value)))
             {
                 Debug.LogWarning("ObscuredPrefs: saved value of '" + key + "' was altered");
+                Sign(key, Str(value));
                 if (onAlterationDetected != null) onAlterationDetected();
             }
             return value;
