@@ -122,13 +122,6 @@ namespace Example
             data.ClipSize = human.Clip;
             data.Ammo = human.Ammo;
             data.Clip = human.ClipSlider;
-            GameObject rank = B.Ui("RankIcon", game);
-            rank.AddComponent<VerticalLayoutGroup>();
-            for (int i = 0; i < 5; i++)
-            {
-                B.Image("Pip" + i, rank.transform);
-            }
-            rank.AddComponent<RankIcon>();
             Text fps = B.Text("FPS", game);
             fps.gameObject.AddComponent<FPSCounter>().counter = fps;
 
