@@ -259,6 +259,15 @@ namespace UnityEngine
         internal virtual void OnEngineDisable() { }
         internal virtual void EngineUpdate() { }
 
+        // The 'enabled' setter of Collider and Renderer: a live component goes on or off at once.
+        internal void SetEngineEnabled(ref bool field, bool value)
+        {
+            if (field == value) return;
+            field = value;
+            if (!IsLiveInHierarchy) return;
+            if (value) OnEngineEnable(); else OnEngineDisable();
+        }
+
         // Components with their own 'enabled' (Collider, Renderer ...) override this.
         internal virtual bool EngineEnabled => true;
 

@@ -20,13 +20,7 @@ namespace UnityEngine
         public bool enabled
         {
             get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                if (!IsLiveInHierarchy) return;
-                if (value) OnEngineEnable(); else OnEngineDisable();
-            }
+            set { SetEngineEnabled(ref m_Enabled, value); }
         }
 
         // The Rigidbody on this object or the nearest parent.

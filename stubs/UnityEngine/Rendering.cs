@@ -90,13 +90,7 @@ namespace UnityEngine
         public bool enabled
         {
             get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                if (!IsLiveInHierarchy) return;
-                if (value) OnEngineEnable(); else OnEngineDisable();
-            }
+            set { SetEngineEnabled(ref m_Enabled, value); }
         }
 
         public bool isVisible { get { return s_Visible.Contains(this); } }
