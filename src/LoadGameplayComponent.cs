@@ -61,7 +61,8 @@ public class LoadGameplayComponent : SingletonTemporary<LoadGameplayComponent> {
     void SendAnalytics() {
         // "Arena " has a trailing space and "Level" does not, so level views read as "Level"
         // immediately followed by the name.
-        PlayServices.GetInstance().AnalyticsSendView((Levels_Manager.GetInstance().Levels[PlayerDataManager.CurrentLevel].isArena ? "Arena " : "Level") + Levels_Manager.GetInstance().Levels[PlayerDataManager.CurrentLevel].Name);
+        int level = PlayerDataManager.CurrentArena >= 0 ? PlayerDataManager.CurrentArena : PlayerDataManager.CurrentLevel;
+        PlayServices.GetInstance().AnalyticsSendView((Levels_Manager.GetInstance().Levels[level].isArena ? "Arena " : "Level") + Levels_Manager.GetInstance().Levels[level].Name);
     }
 
 }

@@ -52,10 +52,11 @@ public class SpawnPont : MonoBehaviour
         if (Spawned.Count > 0)
         {
             Singleton<RespawnManager>.GetInstance().DespawnQueue.AddRange(Spawned);
-            // Setting the count back through the property stays below the limit, so it does not
-            // despawn again.
-            spawned -= Spawned.Count;
+            int count = Spawned.Count;
+            // The list is handed on and cleared before the count is set back through the property,
+            // so a count still over the limit finds nothing left to despawn.
             Spawned.Clear();
+            spawned -= count;
         }
     }
 }

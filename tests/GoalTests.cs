@@ -74,7 +74,7 @@ namespace Tests
             Assert.Contains("Goal Complete", Queued());
         }
 
-        /// <summary>The arena chains waves: each completed goal makes a new one within the clamp and sets the enemy cap (4 when skinned meshes are limited).</summary>
+        /// <summary>The arena reports its own view and chains waves: each completed goal makes a new one within the clamp and sets the enemy cap (4 when skinned meshes are limited).</summary>
         [Theory]
         [InlineData(2, 8)]
         [InlineData(0, 4)]
@@ -87,6 +87,7 @@ namespace Tests
             Assert.Contains("Go to target", Queued());
             Assert.NotNull(ObjectiveManager.Target);
             Assert.False(Goals.Briefing.activeSelf);
+            Assert.True(Harness.Logged("Analytics: view Arena Arena"));
 
             Goto(ObjectiveManager.Target.position);
             Assert.Null(ObjectiveManager.Target);

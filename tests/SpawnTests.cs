@@ -88,10 +88,14 @@ namespace Tests
             Assert.True(Active().All(z => z.isPolice));
             Assert.Empty(p.Spawned);
             Assert.Equal(2, rm.DespawnQueue.Count);
+            rm.SpawnAtPointAllowed(p);
+            rm.SpawnAtPointAllowed(p);
+            Assert.Empty(p.Spawned);
+            Assert.Equal(4, rm.DespawnQueue.Count);
 
             p.spawnlimit = 0;
             rm.SpawnDoctorAtPoint(p.name);
-            Assert.Equal(2, Active().Length);
+            Assert.Equal(4, Active().Length);
             p.spawnlimit = 1;
             rm.SpawnDoctorAtPoint(p.name);
             Assert.Single(Active(), z => z.isDoctor);
