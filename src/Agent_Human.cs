@@ -95,6 +95,7 @@ public class Agent_Human : AI_Agent
         while (i <= 20)
         {
             _PlayerHealth = (ObscuredInt)((int)_PlayerHealth - 1);
+            PlayerDataManager.UpdateUI.Invoke();
             if (onPlayerHealthChanged != null)
             {
                 onPlayerHealthChanged();

@@ -14,7 +14,7 @@ public static class PlayerDataManager
     private const string PrefsKeys = "PrefsKeys";
     private static readonly string[] ProgressKeys =
     {
-        "CurrentLevel", "CurrentLevelCheckpoint", "CurrentArena", "ByteData", "Health", "Medkit", "Grenades",
+        "CurrentLevel", "CurrentLevelCheckpoint", "CurrentArena", "Health", "Medkit", "Grenades",
         "XP", "Arena", "PlayerName", "LightWeapon", "HeavyWeapon", "GlovesColor", PrefsKeys
     };
     private static bool Wiping;
@@ -293,7 +293,7 @@ public static class PlayerDataManager
 
     /// <summary>
     /// Wipes all saved progress (levels, items, XP, equipment and extras, player id); settings
-    /// stay.
+    /// and ByteData (the level in play) stay.
     /// </summary>
     public static void Exterminatus()
     {

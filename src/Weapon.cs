@@ -518,7 +518,8 @@ public class Weapon : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses one item: the medkit restores the player's full health, the grenade is thrown.
+    /// Uses one item: the medkit overheals the player to BaseHealth + 20 (the 20 that
+    /// Agent_Human's drain takes back), the grenade is thrown.
     /// </summary>
     void Use()
     {
@@ -531,9 +532,9 @@ public class Weapon : MonoBehaviour
         if (WeaponClass == WeaponClassType.Medkit)
         {
             Agent_Human player = FindObjectOfType<Agent_Human>();
-            if (player != null && player.Health < player.BaseHealth)
+            if (player != null)
             {
-                player.Health = player.BaseHealth;
+                player.Health = player.BaseHealth + 20;
             }
         }
         else if (Projectile != null)

@@ -234,7 +234,7 @@ namespace Tests
             Assert.InRange(human.Health, 1, 10);
             H.Run("tap Agent_Human.UseMedkit");
             H.Wait(2.5f);
-            Assert.Equal(100, human.Health);
+            Assert.InRange(human.Health, 110, 120);
             Assert.Null(H.Obj("Medkit"));
 
             // The rifle's launcher fires the last grenade, which explodes where it hits.
@@ -299,12 +299,15 @@ namespace Tests
         [Fact]
         public void Job07_DamageAndDeath()
         {
-            H.Level(0, () => PlayerDataManager.Tutorial = false);
+            H.Level(0, () => { PlayerDataManager.Tutorial = false; PlayerDataManager.Medkit = 1; });
             Agent_Human human = H.Find<Agent_Human>();
-            // Over the base health it drains a point a second.
-            human.Health = 110;
+            // A medkit at full health overheals; over the base health it drains a point a second.
+            H.Run("tap Agent_Human.UseMedkit");
+            H.Wait(1f);
+            int healed = human.Health;
+            Assert.InRange(healed, 110, 120);
             H.Wait(3f);
-            Assert.InRange(human.Health, 106, 108);
+            Assert.InRange(human.Health, healed - 4, healed - 2);
             Zombie(new Vector3(0, 0, 3));
             for (int i = 0; i < 60 && StatisticsManager.GetInstance().Bites == 0; i++)
             {
@@ -661,6 +664,12 @@ namespace Tests
                 Assert.Equal(" Cheating detected! Have fun!!", Text("MessageText").text);
                 Assert.Equal(0, H.Find<Agent_Human>().Health);
                 Assert.Equal(0, PlayerDataManager.XP);
+                // The level in play stays, so its screens still parse it.
+                Assert.NotEqual(0, PlayerDataManager.ByteData);
+                H.Wait(6f);
+                Assert.NotNull(H.Obj("GameOver"));
+                Assert.Equal(1f, Time.timeScale);
+                Assert.Empty(H.Errors());
             }
             finally
             {
