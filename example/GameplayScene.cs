@@ -179,7 +179,11 @@ namespace Example
             GameObject lights = B.Obj("Lights");
             lights.AddComponent<Light>().type = LightType.Directional;
             lights.AddComponent<TurnAllLightsOff>();
-            lights.AddComponent<MaterialQueque>().List = new List<MaterialQueque.qMaterial>();
+            // The editor's part, once the scene's renderers exist: the render queues are collected, then set.
+            MaterialQueque queue = lights.AddComponent<MaterialQueque>();
+            queue.List = new List<MaterialQueque.qMaterial>();
+            queue.Load();
+            queue.Set();
         }
 
         static void Objectives(Transform ui, Transform game, UIManager manager)

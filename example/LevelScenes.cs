@@ -79,7 +79,16 @@ namespace Example
         /// <summary>What every level holds; the script editor comes last, so the objects it steps on are set up first.</summary>
         static ScriptEditor Level(bool story, float start)
         {
-            Box("Ground", null, new Vector3(0, -0.5f, 20), new Vector3(100, 1, 120));
+            if (story)
+            {
+                // The story's floor ends 2 m behind the start, above a floor 3 m lower: a drop the player can walk off.
+                Box("Ground", null, new Vector3(0, -0.5f, 39), new Vector3(100, 1, 82));
+                Box("Ground_Below", null, new Vector3(0, -3.5f, -21), new Vector3(100, 1, 38));
+            }
+            else
+            {
+                Box("Ground", null, new Vector3(0, -0.5f, 20), new Vector3(100, 1, 120));
+            }
             Box("Wall_Left", null, new Vector3(-6, 2, 20), new Vector3(0.5f, 4, 50));
             Box("Wall_Right", null, new Vector3(6, 2, 20), new Vector3(0.5f, 4, 50));
             Build.Obj("Blackout");
@@ -117,10 +126,16 @@ namespace Example
             door.OpenRotation = 90;
             door.LockedByDefault = story;
 
+            // The office door's leaf turns on its hinge at the doorway's left side.
+            Transform leaf = door.transform.FindChild("Door");
+            leaf.localPosition = new Vector3(-1, 0, 0);
+            P.Solid(leaf.gameObject, new Vector3(1, 1.1f, 0), new Vector3(2, 2.2f, 0.1f), "Wood");
+
+            // The elevator's leaves close the doorway's lower and upper half; opening slides one down and one up.
             InteractionTarget_Door_Slide lift = Door<InteractionTarget_Door_Slide>("Elevator", 38, "Doors");
             lift.CallDelay = 5;
-            P.Mesh("DoorLeft", lift.transform.FindChild("Doors"), new Vector3(-0.5f, 0.1f, 0), "Elevator");
-            P.Mesh("DoorRight", lift.transform.FindChild("Doors"), new Vector3(0.5f, 0.1f, 0), "Elevator");
+            P.Solid(P.Mesh("DoorLeft", lift.transform.FindChild("Doors"), new Vector3(0, 0.1f, 0), "Elevator"), new Vector3(0, 0.6f, 0), new Vector3(2, 1.2f, 0.1f), "Metal");
+            P.Solid(P.Mesh("DoorRight", lift.transform.FindChild("Doors"), new Vector3(0, 0.1f, 0), "Elevator"), new Vector3(0, 1.8f, 0), new Vector3(2, 1.2f, 0.1f), "Metal");
 
             // The barricade fills a window in the left wall; its trigger reaches the corridor, so both
             // the player and zombies coming through the window touch it.
@@ -181,12 +196,14 @@ namespace Example
             return go;
         }
 
-        /// <summary>A door across the corridor with its lit buttons, nav obstacle and sounds.</summary>
+        /// <summary>A door across the corridor, in a wall with a 2 m doorway, with its lit buttons, nav obstacle and sounds.</summary>
         static T Door<T>(string name, float z, string leaf) where T : InteractionTarget
         {
             GameObject go = Target(name, new Vector3(0, 0, z), new Vector3(4, 3, 3));
             go.AddComponent<NavMeshObstacle>();
             Build.Obj(leaf, go.transform);
+            Box("Frame_Left", go.transform, new Vector3(-3.5f, 2, 0), new Vector3(5, 4, 0.3f));
+            Box("Frame_Right", go.transform, new Vector3(3.5f, 2, 0), new Vector3(5, 4, 0.3f));
             P.Mesh("UI", Build.Obj("Button1", go.transform, new Vector3(1.5f, 1.2f, -0.2f)).transform, Vector3.zero);
             P.Mesh("UI", Build.Obj("Button2", go.transform, new Vector3(1.5f, 1.2f, 0.2f)).transform, Vector3.zero);
             P.Mesh("Sign", go.transform, new Vector3(0, 2.5f, 0), "Sign").AddComponent<Billboard>().InEndlessOnly = false;
@@ -221,25 +238,6 @@ namespace Example
         static void Line(ScriptEditor script, Dialogue.Actors actor, string text)
         {
             script.Dialogues.Add(new ScriptEditor.DialogueEntry { actor = actor, Text = text });
-        }
-    }
-
-    /// <summary>
-    /// A pickup placed in a level (ammo, battery, grenade, medkit): the player walking into it collects
-    /// it, as the player's CollectAmmo message, and it is gone.
-    /// </summary>
-    public class Pickup : MonoBehaviour
-    {
-        public Weapon.AmmoType Ammo;
-
-        void OnTriggerEnter(Collider other)
-        {
-            if (other.CompareTag("Player") && Camera.main != null)
-            {
-                Debug.Log("Pickup " + Ammo);
-                Camera.main.SendMessage("CollectAmmo", (int)Ammo);
-                Destroy(gameObject);
-            }
         }
     }
 }

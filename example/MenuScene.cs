@@ -165,8 +165,9 @@ namespace Example
         static void SignIn(Transform ui)
         {
             Transform panel = B.Ui("PlayGames", ui).transform;
+            UpdatePanelSize sizeUpdater = panel.gameObject.AddComponent<UpdatePanelSize>();
             LoginManager login = panel.gameObject.AddComponent<LoginManager>();
-            login.SizeUpdater = panel.gameObject.AddComponent<UpdatePanelSize>();
+            login.SizeUpdater = sizeUpdater;
             Button button = Btn("Login", panel, login, "LoginLogout", null);
             login.LoginTip = B.Text("LoginTip", button.transform, "Sign in").gameObject;
             login.LogoutTip = Hidden(B.Text("LogoutTip", button.transform, "Sign out").gameObject);

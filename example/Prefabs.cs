@@ -260,10 +260,13 @@ namespace Example
             Transform head = Bone("Head", Build.Obj("Neck", spine2, new Vector3(0, 0.1f, 0)).transform, new Vector3(0, 0.1f, 0), new Vector3(0, 0.05f, 0), new Vector3(0.12f, 0f, 0f));
             Transform hairs = Build.Obj("Hairs", head, new Vector3(0, 0.15f, 0)).transform;
             hairs.gameObject.AddComponent<RandomHairs>();
-            Mesh("Sphere001", Build.Obj("pumpkin", hairs).transform, Vector3.zero, "Hair_Pumpkin");
+            // Every look starts hidden: RandomHairs shows the one it picks.
+            GameObject pumpkin = Build.Obj("pumpkin", hairs);
+            Mesh("Sphere001", pumpkin.transform, Vector3.zero, "Hair_Pumpkin");
+            pumpkin.SetActive(false);
             for (int i = 1; i <= 3; i++)
             {
-                Mesh("Hair_" + i, hairs, Vector3.zero, "Hair_" + i);
+                Mesh("Hair_" + i, hairs, Vector3.zero, "Hair_" + i).SetActive(false);
             }
             foreach (int side in new[] { -1, 1 })
             {

@@ -151,13 +151,14 @@ namespace Tests
             H.Run("look 0 0");
             Assert.InRange(player.eulerAngles.y, 20f, 60f);
             Assert.InRange(Camera.main.transform.localEulerAngles.x, 10f, 40f);
+            // Backing off the end of the floor: a fall of 3 m hurts.
             Agent_Human human = H.Find<Agent_Human>();
-            player.position += Vector3.up * 1f;
-            H.Wait(1.5f);
-            Assert.Equal(100, human.Health);
-            player.position += Vector3.up * 5f;
-            H.Wait(2f);
-            Assert.InRange(human.Health, 50, 80);
+            H.Run("stick 0 -1");
+            H.Wait(3f);
+            H.Run("stick 0 0");
+            H.Wait(1f);
+            Assert.Single(H.Lines("Fall 3.8"));
+            Assert.InRange(human.Health, 80, 90);
             Assert.Equal(human.Health.ToString(), Text("Health").text);
         }
 
@@ -343,6 +344,11 @@ namespace Tests
             };
             go(5f);
             Assert.Equal("Open", im.Description.text);
+            // The closed door holds the player.
+            H.Run("stick 0 1");
+            H.Wait(1f);
+            H.Run("stick 0 0");
+            Assert.InRange(H.Obj("Player").transform.position.z, 5.4f, 5.5f);
             H.Run("tap InteractionManager.Interact");
             H.Wait(1.2f);
             Assert.Equal(90f, H.Obj("Door_Office").transform.Find("Door").localEulerAngles.y, 1);
@@ -631,6 +637,11 @@ namespace Tests
             Assert.Equal(new[] { "Player 5000", "Bob 3000", " " }, rows.Take(3).Select(r => r.Name.text + " " + r.Score.text));
             H.Run("tap LoginManager.ShowAchievements");
             Assert.True(H.Logged("GooglePlayManager: achievements UI"));
+            // The menu opens again, still signed in.
+            Application.LoadLevel(0);
+            H.Wait(0.5f);
+            Assert.NotNull(H.Obj("LogoutTip"));
+            Assert.Empty(H.Errors());
 
             H.Run("tap LoginManager.LoginLogout");
             H.Wait(0.2f);
@@ -792,10 +803,8 @@ namespace Tests
             Walk(5f);
             Assert.NotEqual(turn, H.Obj("TriggerSign").transform.eulerAngles.y);
             Assert.InRange(H.Obj("Hand").GetComponent<LayoutElement>().minHeight, 37.5f, 50f);
-            // Render queues: sorted, each its shader's base plus its place.
+            // Render queues, set as the scene was built: sorted, each its shader's base plus its place.
             MaterialQueque queue = H.Find<MaterialQueque>();
-            queue.Load();
-            queue.Set();
             Assert.NotEmpty(queue.List);
             Assert.All(Enumerable.Range(0, queue.List.Count), i => Assert.Equal(queue.List[i].material.shader.renderQueue + i, queue.List[i].material.renderQueue));
         }

@@ -101,6 +101,16 @@ namespace Tests
             Assert.Single(Active(), z => z.isDoctor);
         }
 
+        /// <summary>A Halloween zombie wears the pumpkin alone.</summary>
+        [Fact]
+        public void HalloweenZombieWearsOnlyThePumpkin()
+        {
+            Harness.Level(0, () => { PlayerDataManager.Tutorial = false; PlayerDataManager.Halloween = true; });
+            RespawnManager.GetInstance().SpawnAtPointAllowed(Object.FindObjectsOfType<SpawnPont>()[0]);
+            Transform hairs = Assert.Single(Active()).GetComponentInChildren<RandomHairs>().transform;
+            Assert.Equal(new[] { true, false, false, false }, Enumerable.Range(0, 4).Select(i => hairs.GetChild(i).gameObject.activeSelf));
+        }
+
         /// <summary>Hardness (clamped to 0..1) caps how many close neighbours a point keeps and sets its spawn limit (at least 1).</summary>
         [Theory]
         [InlineData(0.5f, 2, 3)]

@@ -206,6 +206,35 @@ namespace UnityEngine
             return Cast(self, origin, direction, maxDistance, AllLayers, out hit);
         }
 
+        // How far a CharacterController's capsule must go sideways to leave the solid colliders it overlaps above
+        // its centre (a box on its nearest side, a sphere or capsule away from its axis); what is lower, its
+        // downward probe stands it on.
+        internal static Vector3 PushOut(CharacterController self, Shape sh)
+        {
+            Vector3 push = Vector3.zero;
+            float low = sh.c.y, high = sh.c.y + sh.h + sh.r;
+            foreach (Collider c in s_Colliders)
+            {
+                if (c.isTrigger || c.destroyed || IsUnder(c.transform, self.transform) || GetIgnoreLayerCollision(c.gameObject.layer, self.gameObject.layer)) continue;
+                Shape o = c.GetShape();
+                float extent = o.box ? o.e.y : o.h + o.r;
+                if (o.c.y + extent <= low || o.c.y - extent >= high) continue;
+                Vector3 p = sh.c + push, q = o.ClosestCore(p), d = new Vector3(p.x - q.x, 0, p.z - q.z);
+                float reach = sh.r + (o.box ? 0 : o.r), dist = d.magnitude;
+                if (dist >= reach) continue;
+                if (dist > 1e-6f)
+                {
+                    push += d * ((reach - dist) / dist);
+                    continue;
+                }
+                if (!o.box) continue;
+                // The centre is inside the box: out through the nearer of its sides.
+                float dx = p.x - o.c.x, dz = p.z - o.c.z, outX = o.e.x - Mathf.Abs(dx) + reach, outZ = o.e.z - Mathf.Abs(dz) + reach;
+                push += outX < outZ ? new Vector3(dx < 0 ? -outX : outX, 0, 0) : new Vector3(0, 0, dz < 0 ? -outZ : outZ);
+            }
+            return push;
+        }
+
         // Nearest solid collider along the ray, skipping triggers, masked layers and colliders the ray starts in.
         static bool Cast(Collider self, Vector3 origin, Vector3 direction, float maxDistance, int layerMask, out RaycastHit hit)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's colliders (Unity engine): sphere, axis-aligned box and the upright CharacterController capsule.
+// Stand-in for Unity's colliders (Unity engine): sphere, box (taken axis-aligned around its turn) and the upright CharacterController capsule.
 using System;
 
 namespace UnityEngine
@@ -187,6 +187,10 @@ namespace UnityEngine
         internal override Shape GetShape()
         {
             Vector3 e = Vector3.Scale(new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)), WorldScale) * 0.5f;
+            // A turned box is taken as the axis-aligned box around it (exact for quarter turns, such as an open door).
+            Quaternion q = transform.rotation;
+            Vector3 x = q * new Vector3(e.x, 0, 0), y = q * new Vector3(0, e.y, 0), z = q * new Vector3(0, 0, e.z);
+            e = new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y), Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
             return new Shape { box = true, c = WorldPoint(center), e = e };
         }
     }
@@ -225,24 +229,33 @@ namespace UnityEngine
             return m_Grounded;
         }
 
-        // Moves freely sideways; vertically it stops on (or steps onto) the solid collider under its centre.
+        // Sideways it slides along the solid colliders beside it; vertically it stops on (or steps onto) the
+        // solid collider under its centre.
         public CollisionFlags Move(Vector3 motion)
         {
             Transform t = transform;
             Vector3 start = t.position;
-            Vector3 pos = start + new Vector3(motion.x, 0, motion.z);
+            Vector3 side = new Vector3(motion.x, 0, motion.z), pos = start;
+            m_Flags = CollisionFlags.None;
+            int steps = Mathf.Max(1, Mathf.CeilToInt(side.magnitude / (GetShape().r * 0.5f)));
+            for (int i = 0; i < steps; i++)
+            {
+                t.position = pos + side / steps;
+                Vector3 push = Physics.PushOut(this, GetShape());
+                if (push != Vector3.zero) m_Flags = CollisionFlags.Sides;
+                pos = t.position + push;
+            }
             t.position = pos;
             Shape sh = GetShape();
             Vector3 c = sh.c;
             float half = sh.h + sh.r, bottom = c.y - half, target = bottom + motion.y;
             RaycastHit hit;
-            m_Flags = CollisionFlags.None;
             m_Grounded = false;
             if (Physics.CastFor(this, c, Vector3.down, half + Mathf.Max(0, -motion.y) + 0.01f, out hit) && hit.point.y >= target - 0.01f)
             {
                 pos.y += hit.point.y - bottom;
                 m_Grounded = true;
-                m_Flags = CollisionFlags.Below;
+                m_Flags |= CollisionFlags.Below;
             }
             else
             {
