@@ -236,26 +236,24 @@ namespace UnityEngine
             Transform t = transform;
             Vector3 start = t.position;
             Vector3 side = new Vector3(motion.x, 0, motion.z), pos = start;
-            m_Flags = CollisionFlags.None;
             int steps = Mathf.Max(1, Mathf.CeilToInt(side.magnitude / (GetShape().r * 0.5f)));
             for (int i = 0; i < steps; i++)
             {
                 t.position = pos + side / steps;
-                Vector3 push = Physics.PushOut(this, GetShape());
-                if (push != Vector3.zero) m_Flags = CollisionFlags.Sides;
-                pos = t.position + push;
+                pos = t.position + Physics.PushOut(this, GetShape());
             }
             t.position = pos;
             Shape sh = GetShape();
             Vector3 c = sh.c;
             float half = sh.h + sh.r, bottom = c.y - half, target = bottom + motion.y;
             RaycastHit hit;
+            m_Flags = CollisionFlags.None;
             m_Grounded = false;
             if (Physics.CastFor(this, c, Vector3.down, half + Mathf.Max(0, -motion.y) + 0.01f, out hit) && hit.point.y >= target - 0.01f)
             {
                 pos.y += hit.point.y - bottom;
                 m_Grounded = true;
-                m_Flags |= CollisionFlags.Below;
+                m_Flags = CollisionFlags.Below;
             }
             else
             {
