@@ -49,10 +49,13 @@ public class AIDirector : MonoBehaviour {
         // Shuffling first makes the thinning order random, so different points survive each run.
         Utils.Shuffle(ref Points);
         
-        // Points.Count is re-read each pass because RemoveExtraPoints shrinks the list.
+        // Points.Count is re-read each pass because RemoveExtraPoints shrinks the list; i follows
+        // the current point when neighbours before it are removed.
         for (var i = 0; i < Points.Count; i++)
         {
-            RemoveExtraPoints(ref Points, Points[i], destroy);
+            SpawnPont point = Points[i];
+            RemoveExtraPoints(ref Points, point, destroy);
+            i = Points.IndexOf(point);
         }
 
         for (var i = 0; i < Points.Count; i++)

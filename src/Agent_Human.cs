@@ -71,8 +71,9 @@ public class Agent_Human : AI_Agent
             {
                 DamageAnimationValue = 1.0f;
             }
-            // Going over BaseHealth starts a drain; the stored value is still clamped to 0..999.
-            if (value > BaseHealth)
+            // Going over BaseHealth from at or below it starts a drain, so a change while overhealed
+            // does not start another; the stored value is still clamped to 0..999.
+            if (value > BaseHealth && (int)_PlayerHealth <= BaseHealth)
             {
                 StartCoroutine(OverHeal());
             }
@@ -304,6 +305,7 @@ public class Agent_Human : AI_Agent
         }
         CommandHandlers.UnregisterCommandHandlers(this);
         PlayerDataManager.UpdateData -= EndFire;
+        PlayerDataManager.UpdateData -= AutoFireToggle;
         CheatingDetectionStop();
     }
 
@@ -400,10 +402,10 @@ public class Agent_Human : AI_Agent
     {
         controller.enabled = false;
         rigid.isKinematic = false;
-        // Waits a frame after leaving kinematic so the zeroed velocity and the push act on a live
-        // body.
-        yield return null;
+        // The velocity is zeroed at once, so a fatal explosion's throw that follows is kept; the
+        // push waits for the body to be live.
         rigid.velocity = Vector3.zero;
+        yield return null;
         yield return null;
         rigid.AddForce(-transform.forward * 5);
         rigid.AddTorque(Vector3.one * 5);

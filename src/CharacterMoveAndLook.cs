@@ -220,10 +220,9 @@ public class CharacterMoveAndLook : MonoBehaviour
 
             for (int i = 0; i < Values.Count; i++)
             {
-                // Weights 0..n-1 divided by 1..n, so the oldest sample has no weight and the sum
-                // is scaled below the plain average. With 5 equal samples v the result is 10v/15 =
-                // 2v/3.
-                Value += Values[i] * (i);
+                // Weights 1..n divided by their sum, so newer samples weigh more and equal samples
+                // v give v.
+                Value += Values[i] * (i + 1);
                 index += (i + 1);
             }
 

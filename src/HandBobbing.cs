@@ -18,13 +18,12 @@ public class HandBobbing : MonoBehaviour
              Mathf.Abs(InputAxisWrapper.GetAxis("Vertical")) > Mathf.Epsilon)
         {
             timer2 = 0;
-            // Reads the already bobbed position, so the offsets add up frame by frame instead of
-            // swinging around a fixed centre.
+            // Swings around the local origin that the hand eases back to.
             position = transform.localPosition;
             timer += Time.deltaTime;
             transform.localPosition = new Vector3(
              position.x,
-            position.y + Mathf.Sin(timer * Frequency) * Amplitude,
+            Mathf.Sin(timer * Frequency) * Amplitude,
             position.z);
         }
         

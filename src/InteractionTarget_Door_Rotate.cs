@@ -124,6 +124,8 @@ public class InteractionTarget_Door_Rotate : InteractionTarget {
         if (isOpen == false)
         { 
             isOpen = true;
+            // A close still running stops, so only the open turns the door.
+            StopAllCoroutines();
             StartCoroutine(IEOpen());
         }
     }

@@ -128,6 +128,8 @@ public class InteractionTarget_Door_Slide : InteractionTarget
         if (isOpen) return;
         isOpen = true;
 
+        // A close still running stops, so only the open moves the doors.
+        StopAllCoroutines();
         StartCoroutine(IEOpen());
     }
 
@@ -175,11 +177,11 @@ public class InteractionTarget_Door_Slide : InteractionTarget
             }
 
             // CallDelay is zeroed so later opens skip the wait and the prompt shows "Open" rather
-            // than "Call".
+            // than "Call"; a door locked meanwhile (a scripted open) stays locked.
             CallDelay = 0f;
-            Interactable = true;
-            UI1.sharedMaterial = Unlocked;
-            UI2.sharedMaterial = Unlocked;
+            Interactable = !isLocked;
+            UI1.sharedMaterial = isLocked ? Locked : Unlocked;
+            UI2.sharedMaterial = isLocked ? Locked : Unlocked;
             if (onInteractableChanged != null) onInteractableChanged();
             MessageBox.GetInstance().ShowMessage("Go to elevator", MessageBox.MessageType.Warning, 5f);
         }
@@ -209,6 +211,10 @@ public class InteractionTarget_Door_Slide : InteractionTarget
     private void Close(bool byscript = false)
     {
         isOpen = false;
+        // A call delay cut short leaves the waiting state: interaction and materials follow the lock.
+        Interactable = !isLocked;
+        UI1.sharedMaterial = isLocked ? Locked : Unlocked;
+        UI2.sharedMaterial = isLocked ? Locked : Unlocked;
         PlaySound(MoveSound, true);
         if (!byscript)
             UpdateTarget();

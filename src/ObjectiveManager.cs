@@ -209,16 +209,20 @@ public class ObjectiveManager : MonoBehaviour
                 if (i != bData.SpawnPoint) StartPoints[i].gameObject.SetActive(false);
             }
             if (JoystickMove.activeSelf) JoystickMove.SetActive(false);
-            PlayerTransform.position = Target.position + Vector3.up;
-            Ray ray = new Ray(Target.position + Vector3.up, Vector3.down * 10);
-            RaycastHit hit;
-            Physics.Raycast(ray, out hit, 10f);
-            CharacterController CC = PlayerTransform.gameObject.GetComponent<CharacterController>();
-            // Puts the bottom of the CharacterController capsule on the ground hit below the
-            // target.
-            Vector3 newPos = hit.point - CC.center + new Vector3(0, CC.height / 2 + Mathf.Epsilon, 0); 
-            PlayerTransform.position = newPos;
-            PlayerTransform.rotation = Target.rotation;
+            // A level without start or spawn points has no target: the player stays where it is.
+            if (StartPoints.Count > 0)
+            {
+                PlayerTransform.position = Target.position + Vector3.up;
+                Ray ray = new Ray(Target.position + Vector3.up, Vector3.down * 10);
+                RaycastHit hit;
+                Physics.Raycast(ray, out hit, 10f);
+                CharacterController CC = PlayerTransform.gameObject.GetComponent<CharacterController>();
+                // Puts the bottom of the CharacterController capsule on the ground hit below the
+                // target.
+                Vector3 newPos = hit.point - CC.center + new Vector3(0, CC.height / 2 + Mathf.Epsilon, 0); 
+                PlayerTransform.position = newPos;
+                PlayerTransform.rotation = Target.rotation;
+            }
 
             foreach (Agent_Human.WeaponSlot ws in player.WeaponSlots)
             {

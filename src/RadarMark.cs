@@ -34,8 +34,8 @@ public class RadarMark : MonoBehaviour
 
     IEnumerator Init()
     {
-        // If no loader exists, the wait ends at once and the next line needs the loader instance.
-        while (SingletonTemporary<LoadGameplayComponent>.GetInstance() != null && !SingletonTemporary<LoadGameplayComponent>.GetInstance().isLoaded)
+        // Waits while there is no loader instance too, since the lines below need it.
+        while (SingletonTemporary<LoadGameplayComponent>.GetInstance() == null || !SingletonTemporary<LoadGameplayComponent>.GetInstance().isLoaded)
             yield return null;
         Loaded = true;
         CameraTransform = SingletonTemporary<LoadGameplayComponent>.GetInstance().MainCamera.transform;

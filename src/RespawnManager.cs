@@ -32,6 +32,7 @@ public class RespawnManager : Singleton<RespawnManager>
     [HideInInspector]
     public List<GameObject> EnemiesPool = new List<GameObject>();
     public bool Arenamode;
+    bool Burst;
     public int MaxActiveEnemies = Singleton<GraphicsOptimizer>.GetInstance().isLimitSkinnedMeshes ? 8 : 15;
     [Range(1, 10)]
     public float CheckDelay = 1.0f;
@@ -151,9 +152,8 @@ public class RespawnManager : Singleton<RespawnManager>
                     yield return new WaitForEndOfFrame();
                 }
                 yield return new WaitForEndOfFrame();
-                // The comparer never returns 0, so points with equal distances may come out in
-                // either order.
-                SpawnQueue.Sort((SpawnPont s1, SpawnPont s2) => s1.DistanceFromStart > s2.DistanceFromStart ? 1 : -1);
+                // Points with equal distances may come out in either order.
+                SpawnQueue.Sort((SpawnPont s1, SpawnPont s2) => s1.DistanceFromStart.CompareTo(s2.DistanceFromStart));
             }
 
             MobInterval = Time.timeSinceLevelLoad;
@@ -211,9 +211,10 @@ public class RespawnManager : Singleton<RespawnManager>
                     SpawnPoint.spawnlimit += 10;
                     if (!Arenamode)
                     {
-                        // Arenamode is raised only for the burst. This lets SpawnAtPointAllowed
-                        // ignore the point's limit and marks these enemies as arena enemies.
-                        Arenamode = true;
+                        // Arenamode is raised only for the burst (Burst marks that, so StopSpawn can
+                        // lower it). This lets SpawnAtPointAllowed ignore the point's limit and marks
+                        // these enemies as arena enemies.
+                        Arenamode = Burst = true;
                         for (int i = 0; i < 10; i++)
                         {
                             if (EnemiesPool.Count> TotalPoolSize - MaxActiveEnemies)
@@ -222,7 +223,7 @@ public class RespawnManager : Singleton<RespawnManager>
                                 yield return null;
                             }
                         }
-                        Arenamode = false;
+                        Arenamode = Burst = false;
                     }
                     else
                     {
@@ -299,6 +300,10 @@ public class RespawnManager : Singleton<RespawnManager>
         {
             SpawnDaemonRunning = false;
             StopCoroutine(SapwnDaemonHandler);
+            if (Burst)
+            {
+                Arenamode = Burst = false;
+            }
         }
         if (DespawnDaemonRunning)
         {
@@ -342,9 +347,9 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void SpawnAtPointAllowed(string ObjectName)
     {
-        SpawnPont spawn = GameObject.Find(ObjectName).GetComponent<SpawnPont>();
+        SpawnPont spawn = GameObject.Find(ObjectName)?.GetComponent<SpawnPont>();
 
-        List<GameObject> Allowed = FindAllAllowed(spawn);
+        List<GameObject> Allowed = spawn == null ? EnemiesPool : FindAllAllowed(spawn);
 
         if (Allowed.Count > 0)
         {
@@ -380,7 +385,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void SpawnDoctorAtPoint(string ObjectName)
     {
-        SpawnPont spawn = GameObject.Find(ObjectName).GetComponent<SpawnPont>();
+        SpawnPont spawn = GameObject.Find(ObjectName)?.GetComponent<SpawnPont>();
 
         if (spawn != null && spawn.spawnlimit <= 0)
         {
@@ -401,7 +406,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void SpawnWorkerAtPoint(string ObjectName)
     {
-        SpawnPont spawn = GameObject.Find(ObjectName).GetComponent<SpawnPont>();
+        SpawnPont spawn = GameObject.Find(ObjectName)?.GetComponent<SpawnPont>();
 
         if (spawn.spawnlimit <= 0)
         {
@@ -421,7 +426,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void SpawnHomelessAtPoint(string ObjectName)
     {
-        SpawnPont spawn = GameObject.Find(ObjectName).GetComponent<SpawnPont>();
+        SpawnPont spawn = GameObject.Find(ObjectName)?.GetComponent<SpawnPont>();
 
         if (spawn.spawnlimit <= 0)
         {
@@ -441,7 +446,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void SpawnOfficeAtPoint(string ObjectName)
     {
-        SpawnPont spawn = GameObject.Find(ObjectName).GetComponent<SpawnPont>();
+        SpawnPont spawn = GameObject.Find(ObjectName)?.GetComponent<SpawnPont>();
 
         if (spawn.spawnlimit <= 0)
         {
@@ -461,7 +466,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void SpawnMilitaryAtPoint(string ObjectName)
     {
-        SpawnPont spawn = GameObject.Find(ObjectName).GetComponent<SpawnPont>();
+        SpawnPont spawn = GameObject.Find(ObjectName)?.GetComponent<SpawnPont>();
 
         if (spawn.spawnlimit <= 0)
         {
@@ -481,7 +486,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void SpawnCivillianAtPoint(string ObjectName)
     {
-        SpawnPont spawn = GameObject.Find(ObjectName).GetComponent<SpawnPont>();
+        SpawnPont spawn = GameObject.Find(ObjectName)?.GetComponent<SpawnPont>();
 
         if (spawn.spawnlimit <= 0)
         {
@@ -501,7 +506,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void SpawnPoliceAtPoint(string ObjectName)
     {
-        SpawnPont spawn = GameObject.Find(ObjectName).GetComponent<SpawnPont>();
+        SpawnPont spawn = GameObject.Find(ObjectName)?.GetComponent<SpawnPont>();
 
         if (spawn.spawnlimit <= 0)
         {

@@ -27,12 +27,13 @@ public class SpawnPont : MonoBehaviour
         }
         set
         {
-            // Going over spawnlimit hands everything spawned here to the despawn queue first.
+            // Going over spawnlimit hands everything spawned here to the despawn queue, which
+            // lowers the count just stored.
+            _spawned = value;
             if (value > spawnlimit)
             {
                 Despawn();
             }
-            _spawned = value;
         }
     }
 

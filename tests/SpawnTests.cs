@@ -87,6 +87,7 @@ namespace Tests
             Assert.Equal(2, Active().Length);
             Assert.True(Active().All(z => z.isPolice));
             Assert.Empty(p.Spawned);
+            Assert.Equal(0, p.spawned);
             Assert.Equal(2, rm.DespawnQueue.Count);
             rm.SpawnAtPointAllowed(p);
             rm.SpawnAtPointAllowed(p);
