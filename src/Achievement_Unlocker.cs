@@ -73,9 +73,10 @@ public class Achievement_Unlocker : Singleton<Achievement_Unlocker> {
             XmlNode node = PlayServices.GetInstance().resources.Find(query => query.Attributes["name"].Value.Contains(current.ToString()));
             if (node != null)
             {
-                // Incremental is always false here, so every unlock goes through
-                // UnlockAchievementById and the value argument is ignored.
-                AllAchievement.Add(new Achievement(current, node.InnerText, false));
+                // The kill-count achievements are incremental: their unlocks add the value as
+                // steps. The others are unlocked outright and the value is ignored.
+                bool incremental = current == AchievementList.achievement_killer || current == AchievementList.achievement_assassin || current == AchievementList.achievement_ironhanded;
+                AllAchievement.Add(new Achievement(current, node.InnerText, incremental));
             }
             else
             {
@@ -114,8 +115,7 @@ public class Achievement_Unlocker : Singleton<Achievement_Unlocker> {
     }
 
     /// <summary>
-    /// All three achievements get the same kill count; with Incremental false, each is unlocked
-    /// outright on every call.
+    /// All three achievements get the same kill count as steps toward their thresholds.
     /// </summary>
     public void CheckAllAchievements()
     {

@@ -55,8 +55,7 @@ public class AudioPlayer : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Adds the sources and a name index; a sound call runs it lazily only while ClipNamed is
-    /// empty.
+    /// Adds the sources and a name index; a sound call runs it lazily when it has not run yet.
     /// </summary>
     public void Init()
     {
@@ -94,9 +93,9 @@ public class AudioPlayer : MonoBehaviour
 
     public void PlaySound(string clipname)
     {
-        if (ClipNamed.Count == 0)
+        if (Sources.Count == 0)
             Init();
-        // With no clips, Init would run again on every call; this stops here instead.
+        // With no clips there is nothing to play.
         if (ClipNamed.Count == 0) return;
 
         CurrentClip = GetClip(clipname);
@@ -108,7 +107,7 @@ public class AudioPlayer : MonoBehaviour
 
     public void PlaySoundRandom()
     {
-        if (ClipNamed.Count == 0)
+        if (Sources.Count == 0)
             Init();
         if (ClipNamed.Count == 0) return;
 
@@ -120,7 +119,7 @@ public class AudioPlayer : MonoBehaviour
 
     public void PlaySoundRandomFiltered(string key)
     {
-        if (ClipNamed.Count == 0)
+        if (Sources.Count == 0)
             Init();
 
         CurrentClip = GetRandomClip(key);
@@ -183,24 +182,36 @@ public class AudioPlayer : MonoBehaviour
     //zombie flesh sounds
     public void PlayRandomIdle()
     {
+        if (Sources.Count == 0)
+            Init();
+        if (IdleClipsCount < 0) return;
         CurrentClip = IdleClips[Utils.RandomRange(0, IdleClipsCount)].clip;
         PlayCurrentClip();
     }
 
     public void PlayRandomRage()
     {
+        if (Sources.Count == 0)
+            Init();
+        if (RageClipsCount < 0) return;
         CurrentClip = RageClips[Utils.RandomRange(0, RageClipsCount)].clip;
         PlayCurrentClip();
     }
 
     public void PlayRandomShot()
     {
+        if (Sources.Count == 0)
+            Init();
+        if (ShotClipsCount < 0) return;
         CurrentClip = ShotClips[Utils.RandomRange(0, ShotClipsCount)].clip;
         PlayCurrentClip();
     }
 
     public void PlayRandomDeath()
     {
+        if (Sources.Count == 0)
+            Init();
+        if (DeathClipsCount < 0) return;
         CurrentClip = DeathClips[Utils.RandomRange(0, DeathClipsCount)].clip;
         PlayCurrentClip();
     }

@@ -27,8 +27,8 @@ public class LoginManager : MonoBehaviour
     int ArenaScore;
 	
 	/// <summary>
-	/// Registers the tamper handler and connection events each time the panel is enabled; if
-	/// already connected and online, connect handling runs at once.
+	/// Registers the tamper handler and connection events each time the panel is enabled (OnDisable
+	/// removes them); if already connected and online, connect handling runs at once.
 	/// </summary>
 	void OnEnable()
     {
@@ -60,7 +60,7 @@ public class LoginManager : MonoBehaviour
         PlayerDataManager.Exterminatus();
     }
 
-	void OnDestroy(){
+	void OnDisable(){
 
         GooglePlayConnection.ActionPlayerConnected -= Connected;
         GooglePlayConnection.ActionPlayerDisconnected -= Disconnected;

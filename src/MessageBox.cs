@@ -74,6 +74,11 @@ public class MessageBox : SingletonTemporary<MessageBox> {
     private List<Message> Messages = new List<Message>();
 
     /// <summary>
+    /// When the last queued message is hidden, plus its one second of gap.
+    /// </summary>
+    private float QueueFreeTime;
+
+    /// <summary>
     /// Функция показа сообщения, пока как приватная
     /// </summary>
     private void Show() {
@@ -112,12 +117,13 @@ public class MessageBox : SingletonTemporary<MessageBox> {
 
         //время, необходимое для вывода всех сообщений, стоявших в очереди (до текущего момента). Этим сообщением будет задержана функция Show
         float delay = 0;
-        //собираем необходимое время - просто суммируем тайминги
-        for (int i = 0; i < Messages.Count; i++) {
-            // Each queued message takes its timer plus one second of gap. Example: two queued 5 s
-            // messages delay the new one by 12 s.
-            delay += Messages[i].MessageTimer + 1;
+        // Each queued message takes its timer plus one second of gap, counted from when it shows,
+        // so the queue is free at QueueFreeTime. Example: two 5 s messages queued now delay the new
+        // one by 12 s.
+        if (Messages.Count > 0) {
+            delay = QueueFreeTime - Time.time;
         }
+        QueueFreeTime = Time.time + delay + timer + 1;
 
         //добавляем новое сообщение в очередь
         Messages.Add(new Message(message, timer, mtype));

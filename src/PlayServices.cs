@@ -119,8 +119,11 @@ public class PlayServices : Singleton<PlayServices> {
         {
             AnalyticsSendView("AD");
             interstitial.Show();
-            // Cleared before PrepareAD so the same ad is never shown twice; the next ad starts
-            // loading right away.
+            // The shown ad is destroyed once it is closed, not by PrepareAD. Cleared before
+            // PrepareAD so the same ad is never shown twice; the next ad starts loading right away.
+            InterstitialAd shown = interstitial;
+            shown.AdClosed += (object sender, System.EventArgs e) => shown.Destroy();
+            interstitial = null;
             AdLoaded = false;
             PrepareAD();
             return true;
@@ -243,6 +246,8 @@ public class PlayServices : Singleton<PlayServices> {
     public void ChangeUser()//Logout and Login, could be used in the future 
     {
         Logout();
+        // Logout leaves the state connected, so the connection is closed before the new login.
+        SA_Singleton<GooglePlayConnection>.Instance.Disconnect();
         LoginCheck();
     }
     #endregion

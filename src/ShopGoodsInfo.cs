@@ -214,13 +214,13 @@ public class ShopGoodsInfo : MonoBehaviour
         CurrentItem.SetSlot();
 
         // With one sight or none the dropdown is locked at index 0. A stored scope below -1 then
-        // forces EquipScope to save the sight at that index.
+        // forces EquipScope to save the one sight; a weapon without sights has none to save.
         if (LoadScopes() <= 1)
         {
             SightsDropdown.interactable = false;
             SightsDropdown.value        = 0;
 
-            if (PlayerDataManager.GetScope(SKU) < -1)
+            if (PlayerDataManager.GetScope(SKU) < -1 && CurrentItem.Sights.Count > 0)
             {
                 EquipScope();
             }
@@ -338,7 +338,7 @@ public class ShopGoodsInfo : MonoBehaviour
 
         if (CurrentItemInfo != null)
         {
-            var priceValue = Regex.Match(CurrentItemInfo.price, "[0-9]+[\\.\\,][0-9]+").Value;
+            var priceValue = Regex.Match(CurrentItemInfo.price, "[0-9]+([\\.\\,][0-9]+)*").Value;
             PriceValue.text = priceValue + " " + CurrentItemInfo.priceCurrencyCode;
         }
 
@@ -496,7 +496,7 @@ public class ShopGoodsInfo : MonoBehaviour
         PlayServices.GetInstance().ShowLoader("Loading...", false, 0);
 
         // Option texts are enum names built by LoadScopes; a text containing "Option" is skipped,
-        // and that path returns before HideLoader, leaving the loader shown.
+        // and that path hides the loader before it returns.
         if (SightsDropdown.options[SightsDropdown.value].text.Contains("Option") == false)
         {
             // Enum.Parse needs the option text to equal a SightType name exactly; LoadScopes
@@ -514,6 +514,7 @@ public class ShopGoodsInfo : MonoBehaviour
         }
         else
         {
+            PlayServices.GetInstance().HideLoader();
             return;
         }
 
@@ -524,7 +525,7 @@ public class ShopGoodsInfo : MonoBehaviour
     {
         // Hidden toggles are ignored, so setting isOn during LoadInfo on an unused attachment does
         // not write prefs or reload.
-        if(Silencer.gameObject.activeSelf == false)
+        if(Silencer.gameObject.activeInHierarchy == false)
         {
             return;
         }
@@ -544,7 +545,7 @@ public class ShopGoodsInfo : MonoBehaviour
 
     void EquipLaser()
     {
-        if (Laser.gameObject.activeSelf == false)
+        if (Laser.gameObject.activeInHierarchy == false)
         {
             return;
         }
@@ -562,7 +563,7 @@ public class ShopGoodsInfo : MonoBehaviour
 
     void EquipGreande()
     {
-        if (Grenade.gameObject.activeSelf == false)
+        if (Grenade.gameObject.activeInHierarchy == false)
         {
             return;
         }

@@ -4,8 +4,7 @@ public class ShowRndChildren : MonoBehaviour
 {
 
     /// <summary>
-    /// Picks a random child that differs from the last one played. With one child the loop cannot
-    /// end.
+    /// Picks a random child that differs from the last one played; a single child is always taken.
     /// </summary>
     void Start()
     {
@@ -13,7 +12,7 @@ public class ShowRndChildren : MonoBehaviour
         do
         {
             rnd = Utils.RandomRange(0, transform.childCount - 1);
-        } while (PlayerDataManager.LastSountrack == rnd);
+        } while (PlayerDataManager.LastSountrack == rnd && transform.childCount > 1);
         transform.GetChild(rnd).gameObject.SetActive(true);
         PlayerDataManager.LastSountrack = rnd;
     }

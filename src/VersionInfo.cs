@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 public class VersionInfo : MonoBehaviour {
@@ -33,8 +34,9 @@ public class VersionInfo : MonoBehaviour {
         version.text = "v" + info.versionName + " build " + info.versionCode;
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-            // versionName must parse as a float, e.g. "1.5"; "1.5.2" throws.
-            StartCoroutine(VersionCheck(Convert.ToSingle(info.versionName)));
+            // versionName must parse as a float with a dot, whatever the device's locale, e.g. "1.5";
+            // "1.5.2" throws.
+            StartCoroutine(VersionCheck(Convert.ToSingle(info.versionName, CultureInfo.InvariantCulture)));
         }
     }
 
@@ -51,7 +53,7 @@ public class VersionInfo : MonoBehaviour {
         if (versionnumber.Length > 0)
         {
             // Float comparison, so "1.10" counts lower than "1.9".
-            if (Convert.ToSingle(versionnumber) - currentversion > Mathf.Epsilon)
+            if (Convert.ToSingle(versionnumber, CultureInfo.InvariantCulture) - currentversion > Mathf.Epsilon)
             {
                 Debug.Log("Update needed");
                 AndroidDialog dialog = AndroidDialog.Create("Update available", "Please update app via Google Play", "Update", "Cancel");
@@ -62,6 +64,7 @@ public class VersionInfo : MonoBehaviour {
         {
             Debug.Log("Cannot parse version number " + Regex.Match(playmarketsite.text, "softwareVersion.{1,10}</div>").Value);
         }
+        playmarketsite.Dispose();
     }
 
     void onDialogClose(AndroidDialogResult result)

@@ -11,7 +11,7 @@ namespace Tests
     {
         static List<string> Queued(MessageBox box) => Harness.Field<List<MessageBox.Message>>(box, "Messages").Select(m => m.MessageText).ToList();
 
-        /// <summary>Each message waits for the ones queued before it (their time plus a second), shows its icon, then hides.</summary>
+        /// <summary>Each message waits for the ones queued before it (their time plus a second, from when they show), shows its icon, then hides.</summary>
         [Fact]
         public void MessagesShowOneAfterAnotherWithTheirIcon()
         {
@@ -36,6 +36,17 @@ namespace Tests
             Harness.Wait(5);
             Assert.False(box.Handler.activeSelf);
             Assert.Empty(Queued(box));
+            // Queued while the one before it still waits, a message shows after it, not over it.
+            box.ShowMessage("Four");
+            Harness.Wait(4);
+            box.ShowMessage("Five");
+            Harness.Wait(1.5f);
+            box.ShowMessage("Six");
+            Harness.Wait(1);
+            Assert.True(box.Handler.activeSelf);
+            Assert.Equal(" Five!", box.UI.text);
+            Harness.Wait(6);
+            Assert.Equal(" Six!", box.UI.text);
         }
 
         /// <summary>A whole-text term wins; otherwise each word is translated on its own and the rest kept.</summary>

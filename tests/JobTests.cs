@@ -91,6 +91,14 @@ namespace Tests
             Assert.Equal("MusicPlayer" + PlayerDataManager.LastSountrack, music.name);
             Assert.Equal(music.Roll.Sum(r => r.RepeatCount), music.Playlist.Count);
             Assert.Contains(music.GetComponents<AudioSource>(), a => a.isPlaying && a.clip == music.Playlist[0] && a.time > 0f);
+            // A single player is taken again, even when it played last.
+            PlayerDataManager.LastSountrack = 0;
+            GameObject only = new GameObject("OnlyPlayer");
+            only.SetActive(false);
+            only.transform.SetParent(new GameObject("Music").transform);
+            only.transform.parent.gameObject.AddComponent<ShowRndChildren>();
+            Assert.True(System.Threading.Tasks.Task.Run(() => Host.Step()).Wait(5000));
+            Assert.True(only.activeSelf);
 
             H.Start(() => PlayerDataManager.CurrentLevelCheckpoint = 1);
             Assert.Null(H.Obj("NewGame"));
@@ -309,6 +317,11 @@ namespace Tests
             Assert.InRange(healed, 110, 120);
             H.Wait(3f);
             Assert.InRange(human.Health, healed - 4, healed - 2);
+            // A hit while overhealed starts no second drain.
+            human.TakeDamage(5);
+            int hit = human.Health;
+            H.Wait(3f);
+            Assert.InRange(human.Health, hit - 4, hit - 2);
             Zombie(new Vector3(0, 0, 3));
             for (int i = 0; i < 60 && StatisticsManager.GetInstance().Bites == 0; i++)
             {
@@ -517,10 +530,20 @@ namespace Tests
             Assert.Contains(GooglePlayManager.Instance.SubmittedScores, sc => sc.LeaderboardId == players && sc.LongScore == 1000 + gained);
             Assert.Contains(GooglePlayManager.Instance.Achievements, a => a.Id == "YOUR_ACHIEVEMENT_CLEAR_HANDS_ID" && a.Unlocked);
             Assert.Contains(GooglePlayManager.Instance.Achievements, a => a.Id == "YOUR_ACHIEVEMENT_SPEED_RUN_ID" && a.Unlocked);
+            // The kill-count achievements only count the kills.
+            Assert.Contains(GooglePlayManager.Instance.Achievements, a => a.Id == "YOUR_ACHIEVEMENT_KILLER_ID" && !a.Unlocked && a.CurrentSteps == 0);
             // No level follows the timed one: Next goes to the menu, after an interstitial ad.
             int ads = GoogleMobileAds.Api.InterstitialAd.ShownCount;
+            GoogleMobileAds.Api.InterstitialAd ad = H.Field<GoogleMobileAds.Api.InterstitialAd>(H.Find<PlayServices>(), "interstitial");
             H.Run("tap EndGame.Next");
+            for (int i = 0; i < 10 && GoogleMobileAds.Api.InterstitialAd.ShownCount == ads; i++)
+            {
+                Host.Step();
+            }
+            // The shown ad stays until it is closed.
+            Assert.False(H.Field<bool>(ad, "destroyed"));
             H.Wait(1.5f);
+            Assert.True(H.Field<bool>(ad, "destroyed"));
             Assert.Equal(ads + 1, GoogleMobileAds.Api.InterstitialAd.ShownCount);
             Assert.NotNull(H.Obj("Menu"));
         }
@@ -618,8 +641,14 @@ namespace Tests
             GooglePlayManager.Instance.AddScore(players, GooglePlayManager.LocalPlayerId, "Player", 5000);
             GooglePlayManager.Instance.AddScore(services.GetLeaderboardId(PlayServices.LeaderboardId.ArenaTop), GooglePlayManager.LocalPlayerId, "Player", 300);
             GooglePlayManager.Instance.AddScore(players, "p2", "Bob", 3000);
+            // The panel hidden and shown again still handles a sign-in once.
+            GameObject panel = H.Obj("PlayGames");
+            panel.SetActive(false);
+            panel.SetActive(true);
+            int from = H.Log.Count;
             H.Run("tap LoginManager.LoginLogout");
             H.Wait(0.5f);
+            Assert.Single(H.Lines("score 0 to " + players, from));
             // The online scores are higher: they replace the saved ones.
             Assert.Equal(5000, PlayerDataManager.XP);
             Assert.Equal(300, PlayerDataManager.Arena);
@@ -791,6 +820,13 @@ namespace Tests
             // Hit, it groans and rages (AudioPlayer); blown up, it turns ragdoll and its mark hides.
             zombie.SendMessage("Hit", 1);
             Assert.Equal(new[] { "zombie_rage", "zombie_shot" }, zombie.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name.Substring(0, 11)).OrderBy(n => n));
+            // A player with no clips adds its two sources once and plays nothing, a random idle included.
+            AudioPlayer silent = new GameObject("Silent").AddComponent<AudioPlayer>();
+            silent.Clips = new System.Collections.Generic.List<AudioClip>();
+            silent.PlayRandomIdle();
+            silent.PlaySound("zombie_idle_1");
+            silent.PlaySound("zombie_idle_1");
+            Assert.Equal(2, silent.GetComponents<AudioSource>().Length);
             zombie.SendMessage("Explosion", zombie.transform.position + Vector3.forward);
             H.Wait(0.2f);
             Assert.False(zombie.GetComponent<Animator>().enabled);

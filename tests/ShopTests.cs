@@ -55,15 +55,17 @@ namespace Tests
             Assert.Equal("Pistol", Shop.Title.text);
         }
 
-        /// <summary>An unpaid weapon shows its price and buy buttons; unowned sights are left out of the list; buying fails and says so.</summary>
+        /// <summary>An unpaid weapon shows its price (whole, with thousands separators or no decimals) and buy buttons; unowned sights are left out of the list; buying fails and says so.</summary>
         [Fact]
         public void UnpaidGoodsShowPriceAndBuyingFails()
         {
             OpenShop();
+            AndroidInAppPurchaseManager.Instance.AddProduct(new GoogleProductTemplate { SKU = "weapon_rifle", price = "$1,299.99" });
+            AndroidInAppPurchaseManager.Instance.AddProduct(new GoogleProductTemplate { SKU = "scope_collimator", price = "¥120", priceCurrencyCode = "JPY" });
             Show("Assault rifle");
             Assert.False(Shop.AlreadyHave.activeSelf);
             Assert.True(Shop.BuyButton.activeSelf);
-            Assert.Equal("0.99 USD", Shop.PriceValue.text);
+            Assert.Equal("1,299.99 USD", Shop.PriceValue.text);
             Assert.False(Shop.EquipButton.activeSelf);
             Assert.All(new[] { Shop.Silencer, Shop.Laser, Shop.Grenade }, t => Assert.False(t.interactable));
             Assert.All(new[] { Shop.BuySilencer, Shop.BuyLaser, Shop.BuyGrenade }, b => Assert.True(b.activeSelf));
@@ -79,6 +81,7 @@ namespace Tests
 
             Harness.Run("tap ShopGoodsInfo.GoToSight");
             Assert.Equal("Collimator", Shop.Title.text);
+            Assert.Equal("120 JPY", Shop.PriceValue.text);
             Assert.False(Shop.EquipButton.activeSelf);
         }
 

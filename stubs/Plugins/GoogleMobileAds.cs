@@ -1,4 +1,4 @@
-// Stand-in for the mobile ads SDK (GoogleMobileAds.Api): an interstitial that loads a frame later and logs when shown.
+// Stand-in for the mobile ads SDK (GoogleMobileAds.Api): an interstitial that loads a frame later, logs when shown and is closed a frame after.
 using System;
 using UnityEngine;
 
@@ -16,6 +16,7 @@ namespace GoogleMobileAds.Api
     {
         public static int ShownCount;
         public event EventHandler<EventArgs> AdLoaded;
+        public event EventHandler<EventArgs> AdClosed;
         readonly string adUnitId;
         bool loaded, destroyed;
 
@@ -41,6 +42,10 @@ namespace GoogleMobileAds.Api
             loaded = false;
             ShownCount++;
             Debug.Log("InterstitialAd: ad shown (" + adUnitId + ")");
+            PluginRunner.NextFrame(() =>
+            {
+                if (AdClosed != null) AdClosed(this, EventArgs.Empty);
+            });
         }
     }
 }
