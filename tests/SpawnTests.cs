@@ -26,7 +26,7 @@ namespace Tests
             Assert.All(rm.EnemiesPool, z => Assert.Same(rm.transform, z.transform.parent));
         }
 
-        /// <summary>No more than MaxActiveEnemies are out; a visible point is dropped; an enemy put back frees a place.</summary>
+        /// <summary>No more than MaxActiveEnemies are out; a visible point is dropped; an enemy put back frees a place; a long queue is sorted.</summary>
         [Fact]
         public void SpawnGateKeepsTheCapAndSpawnsOnlyOutOfSight()
         {
@@ -62,6 +62,15 @@ namespace Tests
             Assert.Equal(Harness.Field<int>(rm, "TotalPoolSize"), rm.EnemiesPool.Count);
             Assert.False(rm.Arenamode || rm.SpawnDaemonRunning || rm.DespawnDaemonRunning);
             Assert.Empty(rm.SpawnQueue);
+
+            // A queue longer than the cap is sorted by distance first, equal distances included.
+            for (int i = 0; i < 20; i++)
+            {
+                rm.AddSpawnQueue(Object.Instantiate(points[1]));
+            }
+            rm.StartSpawn();
+            Harness.Wait(2);
+            Assert.Equal(3, Active().Length);
         }
 
         /// <summary>A point spawns only the kinds it allows and only up to its limit (arena mode ignores the limit and going over despawns what it spawned).</summary>
