@@ -306,6 +306,10 @@ public class Agent_Human : AI_Agent
         CommandHandlers.UnregisterCommandHandlers(this);
         PlayerDataManager.UpdateData -= EndFire;
         PlayerDataManager.UpdateData -= AutoFireToggle;
+        if (StatisticsManager.GetInstance() != null)
+        {
+            StatisticsManager.GetInstance().OnFrag -= KillsByWeapon;
+        }
         CheatingDetectionStop();
     }
 
