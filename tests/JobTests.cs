@@ -97,7 +97,9 @@ namespace Tests
             only.SetActive(false);
             only.transform.SetParent(new GameObject("Music").transform);
             only.transform.parent.gameObject.AddComponent<ShowRndChildren>();
-            Assert.True(System.Threading.Tasks.Task.Run(() => Host.Step()).Wait(5000));
+            System.Threading.Thread step = new System.Threading.Thread(() => Host.Step()) { IsBackground = true };
+            step.Start();
+            Assert.True(step.Join(5000));
             Assert.True(only.activeSelf);
 
             H.Start(() => PlayerDataManager.CurrentLevelCheckpoint = 1);
