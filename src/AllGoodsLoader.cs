@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class AllGoodsLoader : MonoBehaviour
 {
-    private const string d = "AllGoodsLoader ";
+    private const string LogPrefix = "AllGoodsLoader ";
 
     [System.Serializable]
     public class ShopItem
@@ -49,7 +49,7 @@ public class AllGoodsLoader : MonoBehaviour
                 Icon2D = weapon.WeaponIcon
             });
         }
-        Debug.Log(d + "Loaded " + Goods.Count + " goods");
+        Debug.Log(LogPrefix + "Loaded " + Goods.Count + " goods");
     }
 
     /// <summary>
@@ -60,7 +60,7 @@ public class AllGoodsLoader : MonoBehaviour
         ShopItem item = Goods.Find(good => good.SKU == SKU);
         if (item == null)
         {
-            Debug.LogWarning(d + "No goods " + SKU);
+            Debug.LogWarning(LogPrefix + "No goods " + SKU);
             return;
         }
         item.weapon.LoadExtra();

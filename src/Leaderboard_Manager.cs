@@ -98,7 +98,7 @@ public class Leaderboard_Manager : MonoBehaviour
     /// </summary>
     void ErrorLoading(string errormessage)
     {
-        Debug.Log("Leaderboard_Manager Error loading");
+        Debug.Log(LogAdd + "Error loading");
 
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
@@ -162,7 +162,7 @@ public class Leaderboard_Manager : MonoBehaviour
 
     void OnArenaLeaderBoardsLoaded(GP_LeaderboardResult result)
     {
-        Debug.Log("Leaderboard_Manager Arena Top loaded");
+        Debug.Log(LogAdd + "Arena Top loaded");
         GooglePlayManager.ActionScoresListLoaded -= OnArenaLeaderBoardsLoaded;
 
         PlayServices.GetInstance().HideLoader();
@@ -178,7 +178,7 @@ public class Leaderboard_Manager : MonoBehaviour
 
     void OnPlayersLeaderBoardsLoaded(GP_LeaderboardResult result)
     {
-        Debug.Log("Leaderboard_Manager Players Top loaded");
+        Debug.Log(LogAdd + "Players Top loaded");
         GooglePlayManager.ActionScoresListLoaded -= OnPlayersLeaderBoardsLoaded;
 
         PlayServices.GetInstance().HideLoader();

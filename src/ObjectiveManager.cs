@@ -19,7 +19,7 @@ public class ObjectiveManager : MonoBehaviour
     /// Compared squared against squared distance in CheckTarget, so the reach radius is 3 m.
     /// </summary>
     const float Treshold = 3; //meters
-    const string d = "ObjectiveManager ";
+    const string LogPrefix = "ObjectiveManager ";
     public static Transform Target;
     [Header("Message UI")]
     public GameObject Briefing;
@@ -66,12 +66,12 @@ public class ObjectiveManager : MonoBehaviour
         // A level with fewer than two start points falls back to spawn points as well.
         if (Points.Count < 2)
         {
-            Debug.LogWarning(d + "No StartPoints in Level! Try to use Spawn points");
+            Debug.LogWarning(LogPrefix + "No StartPoints in Level! Try to use Spawn points");
             Points.AddRange(GameObject.FindGameObjectsWithTag("SpawnPoint"));
         }
         if (Points.Count == 0)
         {
-            Debug.LogWarning(d + "No SpawnPoints in Level!");
+            Debug.LogWarning(LogPrefix + "No SpawnPoints in Level!");
         }
 
         // Sorted by name so an index from the level data picks the same point on every run.
@@ -90,10 +90,10 @@ public class ObjectiveManager : MonoBehaviour
         // here.
         if (!isEndless && GameType != BData._GameType.Story)
         {
-            Debug.Log(d + "Need show briefing");
+            Debug.Log(LogPrefix + "Need show briefing");
             ShowBriefing();
         }
-        Debug.Log(d + "Need Update Goal");
+        Debug.Log(LogPrefix + "Need Update Goal");
         UpdateGoal();
     }
 

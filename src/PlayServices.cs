@@ -19,7 +19,7 @@ public class PlayServices : Singleton<PlayServices> {
         PlayersTop
     }
 
-    const string d = "PlayServices ";
+    const string LogPrefix = "PlayServices ";
     GameObject Loader;//Show during connection
     Localize Message;
     Slider slider;
@@ -32,22 +32,22 @@ public class PlayServices : Singleton<PlayServices> {
     #region Analytics
     public void AnalyticsInit()
     {
-        Debug.Log(d + "Init analytics");
+        Debug.Log(LogPrefix + "Init analytics");
         SA_Singleton<AndroidGoogleAnalytics>.Instance.StartTracking();
     }
     public void AnalyticsSendView(string viewName)
     {
-        Debug.Log(d + "Try to send " + viewName + " view");
+        Debug.Log(LogPrefix + "Try to send " + viewName + " view");
         SA_Singleton<AndroidGoogleAnalytics>.Instance.SendView(viewName);
     }
     public void AnalyticsSendEvent(string category, string action)
     {
-        Debug.Log(d + "Try to send " + category + " " + action);
+        Debug.Log(LogPrefix + "Try to send " + category + " " + action);
         SA_Singleton<AndroidGoogleAnalytics>.Instance.SendEvent(category, action, DateTime.Now.ToString());
     }
     public void AnalyticsSendEvent(string category, string action, string label)
     {
-        Debug.Log(d + "Try to send " + category + " " + action);
+        Debug.Log(LogPrefix + "Try to send " + category + " " + action);
         SA_Singleton<AndroidGoogleAnalytics>.Instance.SendEvent(category, action, label);
     }
     #endregion
@@ -85,7 +85,7 @@ public class PlayServices : Singleton<PlayServices> {
     }
     #region Ads
     public void PrepareAD () {
-        Debug.Log(d + "AD preparing...");
+        Debug.Log(LogPrefix + "AD preparing...");
         // Each call replaces the previous interstitial, so only one ad object is held at a time.
         if (interstitial != null)
         {
@@ -106,14 +106,14 @@ public class PlayServices : Singleton<PlayServices> {
         // and is dropped with it on the next PrepareAD.
         interstitial.AdLoaded += (object sender, System.EventArgs e) =>
         {
-            Debug.Log(d + "AD Loaded");
+            Debug.Log(LogPrefix + "AD Loaded");
             AdLoaded = true;
             isAdLoading = false;
         };
     }
     public bool ShowAD()
     {
-        Debug.Log(d + "Show AD");
+        Debug.Log(LogPrefix + "Show AD");
         // Callers get false when no ad is ready and must continue without one.
         if (AdLoaded)
         {
@@ -195,11 +195,11 @@ public class PlayServices : Singleton<PlayServices> {
         GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
         if (result.IsSuccess)
         {
-            Debug.Log(d + "Login Success");
+            Debug.Log(LogPrefix + "Login Success");
         }
         else
         {
-            Debug.Log(d + "Login Error");
+            Debug.Log(LogPrefix + "Login Error");
             // Codes without a case here fail silently, with only the log line above.
             switch (result.code)
             {
@@ -330,7 +330,7 @@ public class PlayServices : Singleton<PlayServices> {
     {
         // Safety net so a lost callback cannot leave the overlay up forever.
         yield return new WaitForSeconds(20f);
-        Debug.Log(d + "Loader Timeout");
+        Debug.Log(LogPrefix + "Loader Timeout");
         HideLoader();
     }
     #endregion

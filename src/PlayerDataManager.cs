@@ -7,7 +7,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 /// </summary>
 public static class PlayerDataManager
 {
-    private const string d = "PlayerDataManager ";
+    private const string LogPrefix = "PlayerDataManager ";
     /// <summary>
     /// Saved list of the keys written through SetPrefs, so Exterminatus can wipe them.
     /// </summary>
@@ -304,7 +304,7 @@ public static class PlayerDataManager
             return;
         }
         Wiping = true;
-        Debug.Log(d + "Exterminatus: saved progress wiped");
+        Debug.Log(LogPrefix + "Exterminatus: saved progress wiped");
         foreach (string key in ObscuredPrefs.GetString(PrefsKeys, string.Empty).Split('|'))
         {
             if (key.Length > 0)

@@ -61,7 +61,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
         if (InitSucsess)
         {
-            Debug.Log($"RespawnManager Already inited");
+            Debug.Log(LogPrefix + "Already inited");
             return;
         }
 
@@ -76,14 +76,14 @@ public class RespawnManager : Singleton<RespawnManager>
         // same prefab's copies.
         Utils.Shuffle(ref EnemiesPool);
 
-        Debug.Log("RespawnManager Initialization done");
+        Debug.Log(LogPrefix + "Initialization done");
         InitSucsess = true;
     }
 
     void LoadZombiesPrefabFromFolder(string folder)
     {
         var loaded = Resources.LoadAll(folder);
-        Debug.Log($"RespawnManager Loaded {loaded.Length} {folder}");
+        Debug.Log($"{LogPrefix}Loaded {loaded.Length} {folder}");
         for (int i = 0; i < loaded.Length; i++)
         {
             var go = loaded[i] as GameObject;
@@ -360,7 +360,7 @@ public class RespawnManager : Singleton<RespawnManager>
             }
             else
             {
-                Debug.Log($"RespawnManager Unable to find {ObjectName}");
+                Debug.Log($"{LogPrefix}Unable to find {ObjectName}");
             }
         }
     }
@@ -399,7 +399,7 @@ public class RespawnManager : Singleton<RespawnManager>
         }
         else
         {
-            Debug.Log($"RespawnManager Unable to find {ObjectName}");
+            Debug.Log($"{LogPrefix}Unable to find {ObjectName}");
         }
     }
 
@@ -420,7 +420,7 @@ public class RespawnManager : Singleton<RespawnManager>
         }
         else
         {
-            Debug.Log($"RespawnManager Unable to find {ObjectName}");
+            Debug.Log($"{LogPrefix}Unable to find {ObjectName}");
         }
     }
 
@@ -440,7 +440,7 @@ public class RespawnManager : Singleton<RespawnManager>
         }
         else
         {
-            Debug.Log($"RespawnManager Unable to find {ObjectName}");
+            Debug.Log($"{LogPrefix}Unable to find {ObjectName}");
         }
     }
 
@@ -460,7 +460,7 @@ public class RespawnManager : Singleton<RespawnManager>
         }
         else
         {
-            Debug.Log($"RespawnManager Unable to find {ObjectName}");
+            Debug.Log($"{LogPrefix}Unable to find {ObjectName}");
         }
     }
 
@@ -480,7 +480,7 @@ public class RespawnManager : Singleton<RespawnManager>
         }
         else
         {
-            Debug.Log($"RespawnManager Unable to find {ObjectName}");
+            Debug.Log($"{LogPrefix}Unable to find {ObjectName}");
         }
     }
 
@@ -500,7 +500,7 @@ public class RespawnManager : Singleton<RespawnManager>
         }
         else
         {
-            Debug.Log($"RespawnManager Unable to find {ObjectName}");
+            Debug.Log($"{LogPrefix}Unable to find {ObjectName}");
         }
     }
 
@@ -520,7 +520,7 @@ public class RespawnManager : Singleton<RespawnManager>
         }
         else
         {
-            Debug.Log($"RespawnManager Unable to find {ObjectName}");
+            Debug.Log($"{LogPrefix}Unable to find {ObjectName}");
         }
     }
 
@@ -529,7 +529,7 @@ public class RespawnManager : Singleton<RespawnManager>
         GameObject go = zombie;
         if (go == null)
         {
-            Debug.Log($"RespawnManager No object to spawn");
+            Debug.Log(LogPrefix + "No object to spawn");
             return;
         }
 
@@ -555,14 +555,14 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void ArenaOn()
     {
-        Debug.Log($"RespawnManager Arena On");
+        Debug.Log(LogPrefix + "Arena On");
         Singleton<NewAI>.GetInstance().Arena();
         Arenamode = true;
     }
 
     public void ArenaOff()
     {
-        Debug.Log($"RespawnManager Arena Off");
+        Debug.Log(LogPrefix + "Arena Off");
         Arenamode = false;
     }
 
@@ -578,7 +578,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
     public void PutAllBack()
     {
-        Debug.Log($"RespawnManager All enemies back to pool");
+        Debug.Log(LogPrefix + "All enemies back to pool");
         var enemies = FindObjectsOfType<AI_Agent_Enemy>();
         for (int i = 0; i < enemies.Length; i++)
         {

@@ -99,7 +99,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     }
     #region Properties
 
-    private const string d = "ScriptEditor ";
+    private const string LogPrefix = "ScriptEditor ";
     private int cache;
     private bool CheckpointLoaded;
     #endregion
@@ -142,7 +142,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
         }
 
         LoadCheckpoint();
-        Debug.Log(d + "Blackout remove");
+        Debug.Log(LogPrefix + "Blackout remove");
         GameObject.Find("Blackout").SetActive(false);
         NextStep();
     }
@@ -154,14 +154,14 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     /// </summary>
     public void LoadCheckpoint()
     {
-        Debug.Log(d + "Checkpoint ckeck");
+        Debug.Log(LogPrefix + "Checkpoint ckeck");
         if (LevelScript.FindAll(query => query.Method.Contains("Checkpoint")).Count > 0)
         {
             // A checkpoint saved for a different level is discarded by resetting it to 0. A digit
             // other than 1 to 3 leaves methodname empty and nothing is replayed.
             if (PlayerDataManager.CurrentLevelCheckpoint != 0 && PlayerDataManager.CurrentLevelCheckpoint / 10 == PlayerDataManager.CurrentLevel)
             {   
-                Debug.Log(d + "Checkpoint found");
+                Debug.Log(LogPrefix + "Checkpoint found");
                 string methodname = string.Empty;
                 switch (PlayerDataManager.CurrentLevelCheckpoint % 10)
                 {
@@ -177,7 +177,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
                 }
                 if (!string.IsNullOrEmpty(methodname))
                 {
-                    Debug.Log(d + "Checkpoint " + methodname);
+                    Debug.Log(LogPrefix + "Checkpoint " + methodname);
                     // Stops with index just before the checkpoint entry, so the next NextStep runs
                     // the checkpoint itself and saves it again. If no matching entry exists, this
                     // runs past the end of the list.
@@ -332,7 +332,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     private void DestroyObject(string ObjectName)
     {
         Destroy(GameObject.Find(ObjectName));
-        Debug.Log(d + "Destroy " + ObjectName);
+        Debug.Log(LogPrefix + "Destroy " + ObjectName);
         NextStep();
     }
 
@@ -353,7 +353,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
         PlayerDataManager.CurrentLevelCheckpoint = PlayerDataManager.CurrentLevel * 10 + 1;
         StoreCollectables();
         SingletonTemporary<MessageBox>.GetInstance().ShowMessage("Checkpoint", MessageBox.MessageType.Done, 5);
-        Debug.Log(d + "Checkpoint1 reached");
+        Debug.Log(LogPrefix + "Checkpoint1 reached");
         NextStep();
 
     }
@@ -363,7 +363,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
         PlayerDataManager.CurrentLevelCheckpoint = PlayerDataManager.CurrentLevel * 10 + 2;
         StoreCollectables();
         SingletonTemporary<MessageBox>.GetInstance().ShowMessage("Checkpoint", MessageBox.MessageType.Done, 5);
-        Debug.Log(d + "Checkpoint2 reached");
+        Debug.Log(LogPrefix + "Checkpoint2 reached");
         NextStep();
     }
 
@@ -372,7 +372,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
         PlayerDataManager.CurrentLevelCheckpoint = PlayerDataManager.CurrentLevel * 10 + 3;
         StoreCollectables();
         SingletonTemporary<MessageBox>.GetInstance().ShowMessage("Checkpoint", MessageBox.MessageType.Done, 5);
-        Debug.Log(d + "Checkpoint3 reached");
+        Debug.Log(LogPrefix + "Checkpoint3 reached");
         NextStep();
     }
 
@@ -397,7 +397,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     {
         AI_Agent Zombie = GameObject.Find(ObjectName).GetComponent<AI_Agent>();
         Zombie.Health = 0;
-        Debug.Log(d + "Kill " + ObjectName, Zombie);
+        Debug.Log(LogPrefix + "Kill " + ObjectName, Zombie);
         NextStep();
     }
 
@@ -411,7 +411,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
             Target = GameObject.Find("_Interaction").transform.FindChild(ObjectName).gameObject;
         }
         Target.SetActive(true);
-        Debug.Log(d + "Show " + ObjectName, Target);
+        Debug.Log(LogPrefix + "Show " + ObjectName, Target);
         NextStep();
     }
     private void HideObject(string ObjectName)
@@ -422,7 +422,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
             Target = GameObject.Find("_Interaction").transform.FindChild(ObjectName).gameObject;
         }
         Target.SetActive(false);
-        Debug.Log(d + "Hide " + ObjectName, Target);
+        Debug.Log(LogPrefix + "Hide " + ObjectName, Target);
         NextStep();
     }
 
@@ -434,7 +434,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
         Singleton<RespawnManager>.GetInstance().StopSpawn();
         StoreCollectables();
         GameObject.Find("ObjectiveManager").SendMessage("GoalComplete");
-        Debug.Log(d + "Level Complete");
+        Debug.Log(LogPrefix + "Level Complete");
     }
 
     /// <summary>
@@ -442,7 +442,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     /// </summary>
     private void WaitForAction()
     {
-        Debug.Log(d + "Wait");
+        Debug.Log(LogPrefix + "Wait");
     }
 
     /// <summary>
@@ -452,25 +452,25 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     private void GoTo(string ObjectName)
     {
         GameObject.Find("ObjectiveManager").SendMessage("SetGoToTarget", ObjectName);
-        Debug.Log(d + "GoTo " + ObjectName);
+        Debug.Log(LogPrefix + "GoTo " + ObjectName);
     }
     private void GoToHidden(string ObjectName)
     {
         GameObject.Find("ObjectiveManager").SendMessage("SetGoToTargetHidden", ObjectName);
-        Debug.Log(d + "GoToHidden " + ObjectName);
+        Debug.Log(LogPrefix + "GoToHidden " + ObjectName);
     }
 
     private void GoToAIAgent(string ObjectName)
     {
         GameObject.Find("ObjectiveManager").SendMessage("SetGoToTargetMoving", ObjectName);
-        Debug.Log(d + "GoToMoving " + ObjectName);
+        Debug.Log(LogPrefix + "GoToMoving " + ObjectName);
     }
 
     private void LockDoor(string ObjectName)
     {
         GameObject Door = GameObject.Find(ObjectName);
         Door.SendMessage("Lock");
-        Debug.Log(d + "Lock " + ObjectName, Door);
+        Debug.Log(LogPrefix + "Lock " + ObjectName, Door);
         NextStep();
     }
 
@@ -478,7 +478,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     {
         GameObject Door = GameObject.Find(ObjectName);
         Door.SendMessage("Unlock");
-        Debug.Log(d + "Unlock " + ObjectName, Door);
+        Debug.Log(LogPrefix + "Unlock " + ObjectName, Door);
         NextStep();
     }
 
@@ -486,7 +486,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     {
         GameObject Interactable = GameObject.Find(ObjectName);
         Interactable.SendMessage("Enable");
-        Debug.Log(d + "Enable interaction " + ObjectName, Interactable);
+        Debug.Log(LogPrefix + "Enable interaction " + ObjectName, Interactable);
         NextStep();
     }
 
@@ -494,7 +494,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     {
         GameObject Interactable = GameObject.Find(ObjectName);
         Interactable.SendMessage("Disable");
-        Debug.Log(d + "Disable interaction " + ObjectName, Interactable);
+        Debug.Log(LogPrefix + "Disable interaction " + ObjectName, Interactable);
         NextStep();
     }
 
@@ -502,7 +502,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     {
         GameObject Door = GameObject.Find(ObjectName);
         Door.SendMessage("Interact", true);
-        Debug.Log(d + "Interact " + ObjectName, Door);
+        Debug.Log(LogPrefix + "Interact " + ObjectName, Door);
         NextStep();
     }
 
@@ -510,7 +510,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     {
         GameObject Door = GameObject.Find(ObjectName);
         Door.SendMessage("ForceOpen");
-        Debug.Log(d + "Open " + ObjectName, Door);
+        Debug.Log(LogPrefix + "Open " + ObjectName, Door);
         NextStep();
     }
 
@@ -521,89 +521,89 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
     private void ShowDialogue(float n)
     {
         Singleton<Dialogue>.GetInstance().ShowDialogue(Dialogues[(int)n].actor, Dialogues[(int)n].Text);
-        Debug.Log(d + "Show dialogue " + n);
+        Debug.Log(LogPrefix + "Show dialogue " + n);
     }
 
     private void ArenaOn()
     {
         Singleton<RespawnManager>.GetInstance().ArenaOn();
-        Debug.Log(d + "Arena On");
+        Debug.Log(LogPrefix + "Arena On");
         NextStep();
     }
 
     private void ArenaOff()
     {
         Singleton<RespawnManager>.GetInstance().ArenaOff();
-        Debug.Log(d + "Arena Off");
+        Debug.Log(LogPrefix + "Arena Off");
         NextStep();
     }
 
     private void SpawnRandomZombie(string ObjectName)
     {
         Singleton<RespawnManager>.GetInstance().SpawnAtPoint(ObjectName);
-        Debug.Log(d + "Spawn Random Zombie at " + ObjectName);
+        Debug.Log(LogPrefix + "Spawn Random Zombie at " + ObjectName);
         NextStep();
     }
 
     private void SpawnDoctorZombie(string ObjectName)
     {
         Singleton<RespawnManager>.GetInstance().SpawnDoctorAtPoint(ObjectName);
-        Debug.Log(d + "Spawn Doctor Zombie at " + ObjectName);
+        Debug.Log(LogPrefix + "Spawn Doctor Zombie at " + ObjectName);
         NextStep();
     }
     private void SpawnWorkerZombie(string ObjectName)
     {
         Singleton<RespawnManager>.GetInstance().SpawnWorkerAtPoint(ObjectName);
-        Debug.Log(d + "Spawn Worker Zombie at " + ObjectName);
+        Debug.Log(LogPrefix + "Spawn Worker Zombie at " + ObjectName);
         NextStep();
     }
 
     private void SpawnOfficeZombie(string ObjectName)
     {
         Singleton<RespawnManager>.GetInstance().SpawnOfficeAtPoint(ObjectName);
-        Debug.Log(d + "Spawn Office Zombie at " + ObjectName);
+        Debug.Log(LogPrefix + "Spawn Office Zombie at " + ObjectName);
         NextStep();
     }
 
     private void SpawnHomelessZombie(string ObjectName)
     {
         Singleton<RespawnManager>.GetInstance().SpawnHomelessAtPoint(ObjectName);
-        Debug.Log(d + "Spawn Homeless Zombie at " + ObjectName + "</color");
+        Debug.Log(LogPrefix + "Spawn Homeless Zombie at " + ObjectName + "</color");
         NextStep();
     }
 
     private void SpawnMilitaryZombie(string ObjectName)
     {
         Singleton<RespawnManager>.GetInstance().SpawnMilitaryAtPoint(ObjectName);
-        Debug.Log(d + "Spawn Military Zombie at " + ObjectName);
+        Debug.Log(LogPrefix + "Spawn Military Zombie at " + ObjectName);
         NextStep();
     }
 
     private void SpawnCivillianZombie(string ObjectName)
     {
         Singleton<RespawnManager>.GetInstance().SpawnCivillianAtPoint(ObjectName);
-        Debug.Log(d + "Spawn Civillian Zombie at " + ObjectName);
+        Debug.Log(LogPrefix + "Spawn Civillian Zombie at " + ObjectName);
         NextStep();
     }
 	
 	private void SpawnPoliceZombie(string ObjectName)
     {
         Singleton<RespawnManager>.GetInstance().SpawnPoliceAtPoint(ObjectName);
-        Debug.Log(d + "Spawn Police Zombie at " + ObjectName);
+        Debug.Log(LogPrefix + "Spawn Police Zombie at " + ObjectName);
         NextStep();
     }
 
     private void StartSpawn()
     {
         Singleton<RespawnManager>.GetInstance().StartSpawn();
-        Debug.Log(d + "Start spawn");
+        Debug.Log(LogPrefix + "Start spawn");
         NextStep();
     }
 
     private void StopSpawn()
     {
         Singleton<RespawnManager>.GetInstance().StopSpawn();
-        Debug.Log(d + "Stop spawn");
+        Debug.Log(LogPrefix + "Stop spawn");
         NextStep();
     }
 

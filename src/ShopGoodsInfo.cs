@@ -11,7 +11,7 @@ using Debug = UnityEngine.Debug;
 
 public class ShopGoodsInfo : MonoBehaviour
 {
-    private const string d = "ShopInfo ";
+    private const string LogPrefix = "ShopInfo ";
 
     private GoogleProductTemplate CurrentItemInfo;
     private Weapon               CurrentItem;
@@ -477,13 +477,13 @@ public class ShopGoodsInfo : MonoBehaviour
         PlayServices.GetInstance().ShowLoader("Loading...", false, 0);
         if (CurrentItem.Slot == Weapon._Slot.LightWeapon)
         {
-            Debug.Log(d + "Set " + currentSKU + " as light weapon");
+            Debug.Log(LogPrefix + "Set " + currentSKU + " as light weapon");
             PlayerDataManager.LightWeapon = currentSKU;
         }
 
         if (CurrentItem.Slot == Weapon._Slot.HeavyWeapon)
         {
-            Debug.Log(d + "Set " + currentSKU + " as heavy weapon");
+            Debug.Log(LogPrefix + "Set " + currentSKU + " as heavy weapon");
             PlayerDataManager.HeavyWeapon = currentSKU;
         }
 

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class ShopManager : Singleton<ShopManager>
 {
-    private const string d = "ShopManager ";
+    private const string LogPrefix = "ShopManager ";
 
     /// <summary>
     /// Store SKUs; a weapon's GoogleIAPKey. none marks a weapon that is not sold (the flashlight).
@@ -54,7 +54,7 @@ public class ShopManager : Singleton<ShopManager>
             }
         }
         AndroidInAppPurchaseManager.Instance.LoadStore();
-        Debug.Log(d + "Billing connecting");
+        Debug.Log(LogPrefix + "Billing connecting");
     }
 
     void OnDestroy()
@@ -84,7 +84,7 @@ public class ShopManager : Singleton<ShopManager>
 
     public void Purchase(string SKU)
     {
-        Debug.Log(d + "Purchase " + SKU);
+        Debug.Log(LogPrefix + "Purchase " + SKU);
         PlayServices.GetInstance().ShowLoader("Purchasing...");
         if (!AndroidInAppPurchaseManager.Instance.IsConnected)
         {
@@ -98,7 +98,7 @@ public class ShopManager : Singleton<ShopManager>
         PlayServices.GetInstance().HideLoader();
         if (result.isSuccess || result.response == BillingResult.ITEM_ALREADY_OWNED)
         {
-            Debug.Log(d + "Purchased " + result.SKU);
+            Debug.Log(LogPrefix + "Purchased " + result.SKU);
             PlayServices.GetInstance().AnalyticsSendEvent("Shop", "Purchase", result.SKU);
             if (Purchased != null)
             {
@@ -107,7 +107,7 @@ public class ShopManager : Singleton<ShopManager>
         }
         else
         {
-            Debug.Log(d + "Purchase of " + result.SKU + " failed: " + result.message);
+            Debug.Log(LogPrefix + "Purchase of " + result.SKU + " failed: " + result.message);
             AndroidMessage.Create("Purchase failed", result.message);
         }
     }

@@ -5,7 +5,7 @@ using System.Threading;
 
 public class Singleton<T> : MonoBehaviour where T: MonoBehaviour
 {
-	private const string s = "<color=magenta>Singleton</color> ";
+	private const string LogPrefix = "<color=magenta>Singleton</color> ";
 
 	protected static T _instance;
 
@@ -38,7 +38,7 @@ public class Singleton<T> : MonoBehaviour where T: MonoBehaviour
 					for(int _i = 1; _i < _FoundInstances.Length; _i++)
 					{
 						GameObject.Destroy(_FoundInstances[_i].gameObject);
-						Debug.Log(s + _FoundInstances[_i].gameObject.name + " destroyed");
+						Debug.Log(LogPrefix + _FoundInstances[_i].gameObject.name + " destroyed");
 					}
 				}
 
@@ -66,7 +66,7 @@ public class Singleton<T> : MonoBehaviour where T: MonoBehaviour
 		_singleton.name = "(singleton) " + typeof(T);
 
 
-		Debug.Log(s + "Create singleton " + typeof(T), _instance);
+		Debug.Log(LogPrefix + "Create singleton " + typeof(T), _instance);
 	}
 
 	/// <summary>
@@ -76,13 +76,13 @@ public class Singleton<T> : MonoBehaviour where T: MonoBehaviour
 	{
 		if (_instance == null)
 		{
-			Debug.Log(s + "Assign singleton at Awake() " + GetInstance());
+			Debug.Log(LogPrefix + "Assign singleton at Awake() " + GetInstance());
 			InitOnAwake();
 		}             
 
 		if (FindObjectsOfType(typeof(T)).Length > 1)
 		{
-			Debug.Log(s + "Another active Singleton instance of " + typeof(T) + " already exist - destroy object" + GetInstanceID());
+			Debug.Log(LogPrefix + "Another active Singleton instance of " + typeof(T) + " already exist - destroy object" + GetInstanceID());
 			if (_instance != this)
 				Destroy(gameObject);
 		}

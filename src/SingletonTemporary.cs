@@ -5,7 +5,7 @@ using System.Threading;
 
 public class SingletonTemporary<T> : MonoBehaviour where T: MonoBehaviour
 {
-	private const string s = "<color=magenta>SingletonTemporary</color> ";
+	private const string LogPrefix = "<color=magenta>SingletonTemporary</color> ";
 
 	protected static T _instance;
 
@@ -36,7 +36,7 @@ public class SingletonTemporary<T> : MonoBehaviour where T: MonoBehaviour
 					for(int _i = 1; _i < _FoundInstances.Length; _i++)
 					{
 						GameObject.Destroy(_FoundInstances[_i].gameObject);
-						Debug.Log(s + _FoundInstances[_i].gameObject.name + " destroyed");
+						Debug.Log(LogPrefix + _FoundInstances[_i].gameObject.name + " destroyed");
 					}
 				}
 
@@ -62,7 +62,7 @@ public class SingletonTemporary<T> : MonoBehaviour where T: MonoBehaviour
 		_singleton.name = "(singleton temp) " + typeof(T);
 
 
-		Debug.Log(s + "Create singleton " + typeof(T), _instance);
+		Debug.Log(LogPrefix + "Create singleton " + typeof(T), _instance);
 	}
 
 	/// <summary>
@@ -71,11 +71,11 @@ public class SingletonTemporary<T> : MonoBehaviour where T: MonoBehaviour
 	void Awake()
 	{
 		if (_instance == null) {
-			Debug.Log(s + "Assign singleton temp at Awake() " + GetInstance());
+			Debug.Log(LogPrefix + "Assign singleton temp at Awake() " + GetInstance());
 		}             
 
 		if (FindObjectsOfType(typeof(T)).Length > 1){
-			Debug.LogWarning(s + "Another active Singleton instance of " + typeof(T) + " already exist - destroy object" + GetInstanceID());
+			Debug.LogWarning(LogPrefix + "Another active Singleton instance of " + typeof(T) + " already exist - destroy object" + GetInstanceID());
 			if (_instance != this)
 				Destroy(gameObject);
 		}

@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class Weapon : MonoBehaviour
 {
-    private const string d = "Weapon ";
+    private const string LogPrefix = "Weapon ";
     /// <summary>
     /// Must match the enemy physics layer (see Agent_Human).
     /// </summary>
@@ -214,14 +214,14 @@ public class Weapon : MonoBehaviour
         TextAsset csv = Resources.Load<TextAsset>("WeaponsData");
         if (csv == null)
         {
-            Debug.LogError(d + "WeaponsData.csv not found in Resources");
+            Debug.LogError(LogPrefix + "WeaponsData.csv not found in Resources");
             return;
         }
         foreach (WeaponData row in new FileHelperEngine<WeaponData>().ReadString(csv.text))
         {
             Data[row.SKU.Trim()] = row;
         }
-        Debug.Log(d + "Loaded data of " + Data.Count + " goods");
+        Debug.Log(LogPrefix + "Loaded data of " + Data.Count + " goods");
     }
 
     static WeaponData GetData(string sku)
@@ -245,7 +245,7 @@ public class Weapon : MonoBehaviour
             WeaponData row = GetData(GoogleIAPKey.ToString());
             if (row == null)
             {
-                Debug.LogWarning(d + "No data for " + GoogleIAPKey);
+                Debug.LogWarning(LogPrefix + "No data for " + GoogleIAPKey);
             }
             else
             {
@@ -541,7 +541,7 @@ public class Weapon : MonoBehaviour
         {
             Throw(Camera.main != null ? Camera.main.transform : transform);
         }
-        Debug.Log(d + name + " used, " + (_Clip + _Ammo) + " left");
+        Debug.Log(LogPrefix + name + " used, " + (_Clip + _Ammo) + " left");
         Reload();
     }
 
@@ -611,7 +611,7 @@ public class Weapon : MonoBehaviour
             ammo = Mathf.Min(ammo, ClipSize * MaxClips);
         }
         Ammo = ammo;
-        Debug.Log(d + name + " collected ammo: " + _Clip + "/" + _Ammo);
+        Debug.Log(LogPrefix + name + " collected ammo: " + _Clip + "/" + _Ammo);
     }
 
     protected void PlaySound(AudioClip clip)
