@@ -24,8 +24,8 @@ public class AIDirector : MonoBehaviour {
         {
             new Keyframe(0f, 0.3f), 
             new Keyframe(0.1f, Random.Range(-0.1f, 0.5f) + 0.3f), 
-            new Keyframe(0.2f, Random.Range(0.3f -0.3f, 0.3f -0) + 0.3f), 
-            new Keyframe(0.3f, Random.Range(0.4f -0.4f, 0.4f -0) + 0.4f), 
+            new Keyframe(0.2f, Random.Range(0f, 0.3f) + 0.3f), 
+            new Keyframe(0.3f, Random.Range(0f, 0.4f) + 0.4f), 
             new Keyframe(0.4f, Random.Range(0f, 0.4f) + 0.6f), 
             new Keyframe(0.5f, Random.Range(0f, 0.4f) + 0.6f), 
             new Keyframe(0.6f, Random.Range(0f, 0.3f) + 0.5f), 

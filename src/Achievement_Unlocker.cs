@@ -64,10 +64,8 @@ public class Achievement_Unlocker : Singleton<Achievement_Unlocker> {
     {
         // One entry is added per enum value whose name appears in a resource node's name
         // attribute; values with no node are logged and left out.
-        foreach (AchievementList value in Enum.GetValues(typeof(AchievementList)))
+        foreach (AchievementList current in Enum.GetValues(typeof(AchievementList)))
         {
-            AchievementList current = (AchievementList)((int)Enum.ToObject(typeof(AchievementList), value));
-
             // Contains is a substring match, so the first node whose name holds this value's text
             // is taken.
             XmlNode node = PlayServices.GetInstance().resources.Find(query => query.Attributes["name"].Value.Contains(current.ToString()));

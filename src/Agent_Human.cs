@@ -317,7 +317,7 @@ public class Agent_Human : AI_Agent
     {
         CurrentWeapon.onClipChanged += ClipChanged;
         CurrentWeapon.onAmmoChanged += AmmoChanged;
-        ClipSlider.maxValue = (int)CurrentWeapon.ClipSize;
+        ClipSlider.maxValue = CurrentWeapon.ClipSize;
         if (CurrentWeapon.onClipChanged != null)
         {
             CurrentWeapon.onClipChanged();
@@ -530,7 +530,7 @@ public class Agent_Human : AI_Agent
         }
         if (Grenade.Ammo == -1)
         {
-            Grenade.Clip = (int)Grenade.ClipSize;
+            Grenade.Clip = Grenade.ClipSize;
         }
         EffectManager.GetInstance().InstantiateEffect(GrenadeFromLauncher, CurrentWeapon.Attachments.Find(query => query.Type == Weapon.AttachmentType.GrenadeLauncher).AttachmentObject.transform.position + transform.forward, transform.forward, null, 1.5f);
     }
@@ -702,7 +702,7 @@ public class Agent_Human : AI_Agent
     private void UpdatePlayerSpeed()
     {
         // Weight 0 gives speed 5, weight 10 gives 1, e.g. weight 5 gives 3.
-        transform.parent.GetComponent<CharacterMoveAndLook>().Speed = 1 + (((10 - (float)CurrentWeapon.Weight) / 10.0f) * 4);
+        transform.parent.GetComponent<CharacterMoveAndLook>().Speed = 1 + (((10 - CurrentWeapon.Weight) / 10.0f) * 4);
     }
 
     private IEnumerator RotateTotarget(Quaternion target, float speed)

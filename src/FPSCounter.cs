@@ -32,7 +32,7 @@ public class FPSCounter : MonoBehaviour
             int frameCount = Time.frameCount - lastFrameCount;
 
             // For example, 30 frames in 0.5 s gives 60.
-            FramesPerSec = Mathf.RoundToInt((float)frameCount / timeSpan);          
+            FramesPerSec = Mathf.RoundToInt(frameCount / timeSpan);          
             CounterColor();
             counter.text = FramesPerSec + " fps";
         }

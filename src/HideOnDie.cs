@@ -8,7 +8,7 @@ public class HideOnDie : MonoBehaviour
     {
         aiAgent = aiAgent ?? GetComponentInParent<AI_Agent>();
         // Enables the object only while Health is above zero.
-        aiAgent.OnHealthChanged += new System.Action(CheckHealth);
+        aiAgent.OnHealthChanged += CheckHealth;
     }
 
     void CheckHealth()

@@ -90,10 +90,9 @@ public class Levels_Manager : Singleton<Levels_Manager>
         // Clamped so a stale or out-of-range CurrentLevel still picks a valid entry.
         int id = Mathf.Clamp(PlayerDataManager.CurrentLevel, 0, Singleton<Levels_Manager>.GetInstance().Levels.Count - 1);
         Levels_Manager.Level _ThisLevel = Singleton<Levels_Manager>.GetInstance().Levels[id];
-        string UnlockIDs = _ThisLevel.UnlockIDs;
         // UnlockIDs is a space-separated list of indices into Levels; empty pieces from repeated
         // spaces are skipped, but a non-numeric piece makes Convert throw.
-        string[] SplitStr = UnlockIDs.Split(' ');
+        string[] SplitStr = _ThisLevel.UnlockIDs.Split(' ');
 
         foreach (string unlockID in SplitStr)
         {

@@ -53,8 +53,7 @@ public class LoadGameplayComponent : SingletonTemporary<LoadGameplayComponent> {
         Physics.Raycast(dir, out rh, 10f);
         CharacterController cc = PlayerGO.GetComponent<CharacterController>();
         // Offsets by the controller's centre and half height so its bottom sits on the hit point.
-        Vector3 pos = rh.point - cc.center + new Vector3(0, cc.height / 2f + Mathf.Epsilon, 0);
-        PlayerTransform.position = pos;
+        PlayerTransform.position = rh.point - cc.center + new Vector3(0, cc.height / 2f + Mathf.Epsilon, 0);
         PlayerTransform.rotation = transform.rotation;
     }
 

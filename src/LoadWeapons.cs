@@ -22,10 +22,10 @@ public class LoadWeapons : Singleton<LoadWeapons>
 		Weapon Medkit = GetWeapon("defaultMedkit");
 		Weapon Granade = GetWeapon("defaultGrenade");
 
-		GameObject LightWeaponGameObject = Instantiate(LightWeapon.gameObject) as GameObject;
-		GameObject HeavyWeaponGameObject = Instantiate(HeavyWeapon.gameObject) as GameObject;
-		GameObject MedkitGO = Instantiate(Medkit.gameObject) as GameObject;
-		GameObject GranadeGO = Instantiate(Granade.gameObject) as GameObject;
+		GameObject LightWeaponGameObject = Instantiate(LightWeapon.gameObject);
+		GameObject HeavyWeaponGameObject = Instantiate(HeavyWeapon.gameObject);
+		GameObject MedkitGO = Instantiate(Medkit.gameObject);
+		GameObject GranadeGO = Instantiate(Granade.gameObject);
 
 		LightWeapon = LightWeaponGameObject.GetComponent<Weapon>();
 		HeavyWeapon = HeavyWeaponGameObject.GetComponent<Weapon>();
@@ -64,14 +64,12 @@ public class LoadWeapons : Singleton<LoadWeapons>
     private Weapon GetLightWeapon()
     {
         // Falls back to the default when the saved weapon is not found or not owned.
-        Weapon Weapon = GetWeapon(PlayerDataManager.LightWeapon) ?? GetWeapon("defaultLightWeapon");
-        return Weapon;
+        return GetWeapon(PlayerDataManager.LightWeapon) ?? GetWeapon("defaultLightWeapon");
     }
 
     private Weapon GetHeavyWeapon()
     {
-		Weapon Weapon = GetWeapon(PlayerDataManager.HeavyWeapon) ?? GetWeapon("defaultHeavyWeapon");
-        return Weapon;
+		return GetWeapon(PlayerDataManager.HeavyWeapon) ?? GetWeapon("defaultHeavyWeapon");
     }
 
     private Weapon GetWeapon(string key)

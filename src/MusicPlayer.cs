@@ -46,12 +46,10 @@ public class MusicPlayer : MonoBehaviour
         for (int i = 0; i < Layers; i++)
         {
 
-            AudioSource src = gameObject.AddComponent<AudioSource>() as AudioSource;
+            AudioSource src = gameObject.AddComponent<AudioSource>();
             src.spatialBlend = 0;
-            int i2 = i;
-            // A copy of i, so each lambda captures its own layer number. Source i goes to group
-            // "Layer{i+1}".
-            src.outputAudioMixerGroup = list.Find(query => query.name == "Layer" + (i2 + 1));
+            // Source i goes to group "Layer{i+1}".
+            src.outputAudioMixerGroup = list.Find(query => query.name == "Layer" + (i + 1));
             src.playOnAwake = false;
             src.loop = false;
             Sources.Add(src);

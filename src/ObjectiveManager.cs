@@ -151,10 +151,10 @@ public class ObjectiveManager : MonoBehaviour
     {
         Target = target;
         RaycastHit hit;
-        Physics.Raycast(Target.transform.position, Vector3.down, out hit, 5f);
+        Physics.Raycast(Target.position, Vector3.down, out hit, 5f);
         TriggerSign.transform.position = hit.point + Vector3.up * 0.1f;
         // A moving target takes the marker along by parenting it to the target's parent.
-        TriggerSign.transform.parent = isMoving ? Target.transform.parent : null;
+        TriggerSign.transform.parent = isMoving ? Target.parent : null;
         TriggerSign.SetActive(true);
         TriggerSign.GetComponentsInChildren<MeshRenderer>()[0].enabled = showpointer;
         TriggerSign.GetComponentsInChildren<MeshRenderer>()[1].enabled = showpointer;
@@ -181,7 +181,7 @@ public class ObjectiveManager : MonoBehaviour
             bData = GenerateGoal(out code);
             WaveCounter++;
             Singleton<RespawnManager>.GetInstance().MaxActiveEnemies = Singleton<GraphicsOptimizer>.GetInstance().isLimitSkinnedMeshes ?
-                4 : 8 + ((int)(WaveCounter / 5));
+                4 : 8 + WaveCounter / 5;
         }
 
         GameType = bData.GameType;

@@ -140,10 +140,9 @@ public class PlayServices : Singleton<PlayServices> {
     void Init()
     {
         resources = LoadResources();
-        GameObject g = null;
-        g = GameObject.Find("Loader");
-        if (g == null) { return; }
-        Loader = g.transform.GetChild(0).gameObject;
+        GameObject loaderRoot = GameObject.Find("Loader");
+        if (loaderRoot == null) { return; }
+        Loader = loaderRoot.transform.GetChild(0).gameObject;
         Message = Loader.transform.GetChild(0).gameObject.GetComponent<Localize>();
         slider = Loader.transform.FindChild("Slider").GetComponent<Slider>();
     }

@@ -103,7 +103,7 @@ public class RespawnManager : Singleton<RespawnManager>
             // never reset.
             go.transform.localScale = go.transform.localScale * (BaseScale + Random.Range(-RandomScale, RandomScale));
 
-            go.transform.SetParent(this.gameObject.transform);
+            go.transform.SetParent(transform);
             go.GetComponent<AudioPlayer>().Init();
             go.GetComponent<CharacterShadows>().Init();
             go.GetComponentsInChildren<RadarMark>(true)[0].GetMaterial();
@@ -142,10 +142,10 @@ public class RespawnManager : Singleton<RespawnManager>
             // skipped in arena mode, where the queue is rotated instead.
             if (SpawnQueue.Count > MaxActiveEnemies && !Arenamode)
             {
-                NavMesh.SamplePosition(Player.position, out nhit, 55, -1);
+                NavMesh.SamplePosition(Player.position, out nhit, 55, NavMesh.AllAreas);
                 for (int i = 0; i < SpawnQueue.Count; i++)
                 {
-                    NavMesh.CalculatePath(nhit.position, SpawnQueue[i].transform.position, -1, path1);
+                    NavMesh.CalculatePath(nhit.position, SpawnQueue[i].transform.position, NavMesh.AllAreas, path1);
                     SpawnQueue[i].DistanceFromStart = path1.corners.sqrMagnitude();
                     // One path is computed per frame, which spreads the pathfinding cost when the
                     // queue is long.
@@ -317,7 +317,7 @@ public class RespawnManager : Singleton<RespawnManager>
 
     bool CheckPoint(SpawnPont point)
     {
-        return Raycast(Player.transform.position + Vector3.up, point.transform.position + Vector3.up, out hit1);
+        return Raycast(Player.position + Vector3.up, point.transform.position + Vector3.up, out hit1);
     }
 
     List<GameObject> FindAllAllowed(SpawnPont PointData)
@@ -526,31 +526,30 @@ public class RespawnManager : Singleton<RespawnManager>
 
     void SpawnAtPoint(Vector3 position, GameObject zombie, SpawnPont point = null)
     {
-        GameObject go = zombie;
-        if (go == null)
+        if (zombie == null)
         {
             Debug.Log(LogPrefix + "No object to spawn");
             return;
         }
 
-        go.transform.position = position;
-        go.transform.LookAt(Player.position);
-        var enemyAI = go.GetComponent<AI_Agent_Enemy>();
+        zombie.transform.position = position;
+        zombie.transform.LookAt(Player.position);
+        var enemyAI = zombie.GetComponent<AI_Agent_Enemy>();
 
         enemyAI.ArenaMode = Arenamode;
         enemyAI.point = point;
         // The enemy leaves the pool before activation. Since the pool size drives the active count
         // and the spawn gate, any path that activates an enemy must remove it here.
-        EnemiesPool.Remove(go);
+        EnemiesPool.Remove(zombie);
         if (point != null)
         {
             // The point keeps both a list and a counter of what it spawned. The counter is what
             // the limit check reads.
-            point.Spawned.Add(go.GetComponent<AI_Agent_Enemy>());
+            point.Spawned.Add(enemyAI);
             point.spawned++;
         }
 
-        go.SetActive(true);
+        zombie.SetActive(true);
     }
 
     public void ArenaOn()
@@ -573,7 +572,7 @@ public class RespawnManager : Singleton<RespawnManager>
     public void PutBack(GameObject enemy)
     {
         enemy.SetActive(false);
-        EnemiesPool.Add(enemy.gameObject);
+        EnemiesPool.Add(enemy);
     }
 
     public void PutAllBack()

@@ -256,24 +256,24 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
             return;
         string method = methodname.ToString();
         bool cache;
-        switch((int)methodname)
+        switch (methodname)
         {
-            case (int)Methods.StartSpawn:
-            case (int)Methods.StopSpawn:
-            case (int)Methods.ArenaOn:
-            case (int)Methods.ArenaOff:
-            case (int)Methods.Kill:
-            case (int)Methods.DestroyObject:
-            case (int)Methods.OpenDoor:
-            case (int)Methods.Interact:
-            case (int)Methods.DisableInteraction:
-            case (int)Methods.EnableInteraction:
-            case (int)Methods.UnlockDoor:
-            case (int)Methods.LockDoor:
-            case (int)Methods.HideObject:
-            case (int)Methods.ShowObject:
-            case (int)Methods.EndOfLevel:
-            case (int)Methods.SpawnDoctorZombie:
+            case Methods.StartSpawn:
+            case Methods.StopSpawn:
+            case Methods.ArenaOn:
+            case Methods.ArenaOff:
+            case Methods.Kill:
+            case Methods.DestroyObject:
+            case Methods.OpenDoor:
+            case Methods.Interact:
+            case Methods.DisableInteraction:
+            case Methods.EnableInteraction:
+            case Methods.UnlockDoor:
+            case Methods.LockDoor:
+            case Methods.HideObject:
+            case Methods.ShowObject:
+            case Methods.EndOfLevel:
+            case Methods.SpawnDoctorZombie:
                 cache = false;
             break;
             default:
@@ -287,7 +287,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
         }
         // Keeps the original casing for string parameters, since object names are looked up
         // case-sensitively.
-        string tempinput = (string)input.Clone();
+        string tempinput = input;
         // Dots count as separators, so "1.5" becomes two parts and is parsed as a Vector2 rather
         // than as a float. Only a single whole number reaches the float branch.
         input = input.Replace('.', ',').ToLower();

@@ -211,13 +211,13 @@ public class Settings : MonoBehaviour {
 	void ConstructMenu(){
 		foreach (SettingsField field in Fields){
 			if (field is SeetingsDivider){
-				GameObject divider = (GameObject)Instantiate(DividerTemplate);
+				GameObject divider = Instantiate(DividerTemplate);
 				divider.transform.SetParent(DividerTemplate.transform.parent);
 				divider.transform.localScale = DividerTemplate.transform.localScale;
 				Text divieder_txt = divider.GetComponentInChildren<Text>();
 				divieder_txt.text = field.description;
 			}else{
-				GameObject curr = (GameObject)Instantiate(RowTemplate);
+				GameObject curr = Instantiate(RowTemplate);
 				curr.transform.SetParent(RowTemplate.transform.parent);
 				curr.transform.localScale = RowTemplate.transform.localScale;
 				// The row template must contain a Slider, a Toggle and a Text; the unused control

@@ -294,21 +294,21 @@ public class ShopGoodsInfo : MonoBehaviour
         ReloadTimeSlidervalue_old                       = ReloadTimeSlider.value;
         ReloadTimeSlidervalue                           = CurrentItem.ReloadTime;
 
-        Ammunition.transform.parent.parent.gameObject.SetActive((int)CurrentItem.ClipSize > Mathf.Epsilon);
+        Ammunition.transform.parent.parent.gameObject.SetActive(CurrentItem.ClipSize > Mathf.Epsilon);
         // Shows "clip/total". When ClipSize times MaxClips is zero or less the total is drawn as
         // "∞". Example: ClipSize 30, MaxClips 4 gives "30/120".
         Ammunition.text                                 =
             CurrentItem.ClipSize + "/" +
-            ((int)CurrentItem.ClipSize                          *
-             (int)CurrentItem.MaxClips            <
+            (CurrentItem.ClipSize                          *
+             CurrentItem.MaxClips            <
              Mathf.Epsilon
                  ? "∞"
-                 : ((int)CurrentItem.ClipSize * (int)CurrentItem.MaxClips).ToString());
+                 : (CurrentItem.ClipSize * CurrentItem.MaxClips).ToString());
         AmmunitionSlidervalue_old                       = AmmunitionSlider.value;
         // The bar target is the integer total, so a zero product drives the bar to zero even
         // though the text shows "∞".
-        AmmunitionSlidervalue                           = (int)CurrentItem.ClipSize *
-                                                          (int)CurrentItem.MaxClips;
+        AmmunitionSlidervalue                           = CurrentItem.ClipSize *
+                                                          CurrentItem.MaxClips;
 
         Loudnes.transform.parent.parent.gameObject.SetActive(CurrentItem.Slot != Weapon._Slot.None);
         Loudnes.text                                    = CurrentItem.Loudness.ToString("N");

@@ -126,7 +126,7 @@ public class Statistic_Loader : MonoBehaviour {
 		Armshots.text = GetPercentage(Singleton<StatisticsManager>.GetInstance().ArmShots, Singleton<StatisticsManager>.GetInstance().Shots);
 		// Leg shots are divided by 8 before the percentage; for example 40 leg shots out of 50
 		// shots give 5/50 = 10%.
-		Legshots.text = GetPercentage((int)((float)Singleton<StatisticsManager>.GetInstance().LegShots/8f), Singleton<StatisticsManager>.GetInstance().Shots);
+		Legshots.text = GetPercentage((int)(Singleton<StatisticsManager>.GetInstance().LegShots/8f), Singleton<StatisticsManager>.GetInstance().Shots);
 
 		XP.text = Singleton<StatisticsManager>.GetInstance().GetXPGained().ToString();
 	}
