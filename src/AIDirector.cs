@@ -20,7 +20,7 @@ public class AIDirector : MonoBehaviour {
     {
         // Random difficulty curve over normalized distance, pinned at 0.3 at the start and 1 at
         // the end.
-        Keyframe[] example = new []
+        Keyframe[] keys = new []
         {
             new Keyframe(0f, 0.3f), 
             new Keyframe(0.1f, Random.Range(-0.1f, 0.5f) + 0.3f), 
@@ -34,7 +34,7 @@ public class AIDirector : MonoBehaviour {
             new Keyframe(0.9f, Random.Range(0f, 0.1f) + 0.7f), 
             new Keyframe(1f, 1f)
         };
-        HardnessOverDistance = new AnimationCurve(example);
+        HardnessOverDistance = new AnimationCurve(keys);
     }
 
     public void GenerateLevel(bool destroy = false)
