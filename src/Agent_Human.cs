@@ -109,7 +109,7 @@ public class Agent_Human : AI_Agent
     public System.Action onPlayerHealthChanged;
     private Rigidbody rigid;
     private CharacterController controller;
-    private RaycastHit CheckFire;
+    private RaycastHit AutoFireHit;
     private System.Action<int> OnAmmoPickup;
 
     public bool isTarget = true;
@@ -278,9 +278,9 @@ public class Agent_Human : AI_Agent
             {
                 // Rays from the player along its forward axis up to the weapon's range; anything
                 // else in front stops fire.
-                if (Physics.Raycast(gameObject.transform.position, gameObject.transform.forward, out CheckFire, CurrentWeapon.MaxRange))
+                if (Physics.Raycast(gameObject.transform.position, gameObject.transform.forward, out AutoFireHit, CurrentWeapon.MaxRange))
                 {
-                    if (CheckFire.collider.gameObject.layer == EnemyLayer)
+                    if (AutoFireHit.collider.gameObject.layer == EnemyLayer)
                     {
                         StartFire();
                     }
