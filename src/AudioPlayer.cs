@@ -44,13 +44,13 @@ public class AudioPlayer : MonoBehaviour
     #region Selected
 
     private List<AudioClipNamed> IdleClips;
-    private int IdleClipsCount;
+    private int IdleClipsLastIndex;
     private List<AudioClipNamed> RageClips;
-    private int RageClipsCount;
+    private int RageClipsLastIndex;
     private List<AudioClipNamed> ShotClips;
-    private int ShotClipsCount;
+    private int ShotClipsLastIndex;
     private List<AudioClipNamed> DeathClips;
-    private int DeathClipsCount;
+    private int DeathClipsLastIndex;
 
     #endregion
 
@@ -59,8 +59,8 @@ public class AudioPlayer : MonoBehaviour
     /// </summary>
     public void Init()
     {
-        var Data = new List<AudioMixerGroup>();
-        Data.AddRange(Resources.FindObjectsOfTypeAll<AudioMixerGroup>());
+        var groups = new List<AudioMixerGroup>();
+        groups.AddRange(Resources.FindObjectsOfTypeAll<AudioMixerGroup>());
         for (var i = 0; i < Layers; i++)
         {
             var source = gameObject.AddComponent<AudioSource>();
@@ -68,7 +68,7 @@ public class AudioPlayer : MonoBehaviour
             if (Spread == AudioSpread._3D) source.spatialBlend = 1f;
             // Null when no group has the MixerLayer name; the source then goes to the default
             // output.
-            source.outputAudioMixerGroup = Data.Find(query => query.name == MixerLayer);
+            source.outputAudioMixerGroup = groups.Find(query => query.name == MixerLayer);
             source.playOnAwake = false;
             source.loop = false;
             Sources.Add(source);
@@ -80,15 +80,14 @@ public class AudioPlayer : MonoBehaviour
         }
 
         IdleClips = ClipNamed.FindAll(query => query.name.Contains("idle"));
-        // Stored as the highest index for the inclusive RandomRange; it is -1 when no clip
-        // matches.
-        IdleClipsCount = IdleClips.Count - 1;
+        // -1 when no clip matches.
+        IdleClipsLastIndex = IdleClips.Count - 1;
         RageClips = ClipNamed.FindAll(query => query.name.Contains("rage"));
-        RageClipsCount = RageClips.Count - 1;
+        RageClipsLastIndex = RageClips.Count - 1;
         ShotClips = ClipNamed.FindAll(query => query.name.Contains("shot"));
-        ShotClipsCount = ShotClips.Count - 1;
+        ShotClipsLastIndex = ShotClips.Count - 1;
         DeathClips = ClipNamed.FindAll(query => query.name.Contains("death"));
-        DeathClipsCount = DeathClips.Count - 1;
+        DeathClipsLastIndex = DeathClips.Count - 1;
     }
 
     public void PlaySound(string clipname)
@@ -184,8 +183,8 @@ public class AudioPlayer : MonoBehaviour
     {
         if (Sources.Count == 0)
             Init();
-        if (IdleClipsCount < 0) return;
-        CurrentClip = IdleClips[Utils.RandomRange(0, IdleClipsCount)].clip;
+        if (IdleClipsLastIndex < 0) return;
+        CurrentClip = IdleClips[Utils.RandomRange(0, IdleClipsLastIndex)].clip;
         PlayCurrentClip();
     }
 
@@ -193,8 +192,8 @@ public class AudioPlayer : MonoBehaviour
     {
         if (Sources.Count == 0)
             Init();
-        if (RageClipsCount < 0) return;
-        CurrentClip = RageClips[Utils.RandomRange(0, RageClipsCount)].clip;
+        if (RageClipsLastIndex < 0) return;
+        CurrentClip = RageClips[Utils.RandomRange(0, RageClipsLastIndex)].clip;
         PlayCurrentClip();
     }
 
@@ -202,8 +201,8 @@ public class AudioPlayer : MonoBehaviour
     {
         if (Sources.Count == 0)
             Init();
-        if (ShotClipsCount < 0) return;
-        CurrentClip = ShotClips[Utils.RandomRange(0, ShotClipsCount)].clip;
+        if (ShotClipsLastIndex < 0) return;
+        CurrentClip = ShotClips[Utils.RandomRange(0, ShotClipsLastIndex)].clip;
         PlayCurrentClip();
     }
 
@@ -211,8 +210,8 @@ public class AudioPlayer : MonoBehaviour
     {
         if (Sources.Count == 0)
             Init();
-        if (DeathClipsCount < 0) return;
-        CurrentClip = DeathClips[Utils.RandomRange(0, DeathClipsCount)].clip;
+        if (DeathClipsLastIndex < 0) return;
+        CurrentClip = DeathClips[Utils.RandomRange(0, DeathClipsLastIndex)].clip;
         PlayCurrentClip();
     }
 
