@@ -133,14 +133,14 @@ ByteData
     /// <returns></returns>
     public static int CreateRandomLevel(int clamp = 9999)
     {
-        int NumbersSumm = 0, Signature = 1;
+        int NumbersSumm = 0, placeValue = 1;
         Init();
         for (int n = 0; n < DigitsList.Count; n++)
         {
             int RandomDigit = GetRandomDigit(DigitsList[n]);
             int upperClamp = GetRegister(clamp, n + 1);
-            NumbersSumm += RandomDigit > upperClamp ? upperClamp * Signature : RandomDigit * Signature;
-            Signature *= 10;
+            NumbersSumm += RandomDigit > upperClamp ? upperClamp * placeValue : RandomDigit * placeValue;
+            placeValue *= 10;
         }
         return NumbersSumm;
     }
