@@ -216,17 +216,17 @@ public class CharacterMoveAndLook : MonoBehaviour
 
             Values.Add(new Vector2(AimX * XScale * Sensitivity, AimY * YScale * Sensitivity));
             Value = new Vector2();
-            int index = 0;
+            int weightSum = 0;
 
             for (int i = 0; i < Values.Count; i++)
             {
                 // Weights 1..n divided by their sum, so newer samples weigh more and equal samples
                 // v give v.
                 Value += Values[i] * (i + 1);
-                index += (i + 1);
+                weightSum += (i + 1);
             }
 
-            Value /= index;
+            Value /= weightSum;
         }
         else
             Value = new Vector2(AimX * XScale * Sensitivity, AimY * YScale * Sensitivity);
