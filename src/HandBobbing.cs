@@ -8,7 +8,7 @@ public class HandBobbing : MonoBehaviour
 
     Vector3 position;
     float timer;
-    float timer2;
+    float returnProgress;
     // Update is called once per frame
     void Update()
     {
@@ -17,7 +17,7 @@ public class HandBobbing : MonoBehaviour
         if (Mathf.Abs(InputAxisWrapper.GetAxis("Horizontal")) > Mathf.Epsilon ||
              Mathf.Abs(InputAxisWrapper.GetAxis("Vertical")) > Mathf.Epsilon)
         {
-            timer2 = 0;
+            returnProgress = 0;
             // Swings around the local origin that the hand eases back to.
             position = transform.localPosition;
             timer += Time.deltaTime;
@@ -29,10 +29,10 @@ public class HandBobbing : MonoBehaviour
         
         else
         {
-            if (timer2 < 1)
+            if (returnProgress < 1)
             {
-                timer2 += Time.deltaTime * (Frequency / 2);
-                transform.localPosition = Vector3.Lerp(transform.localPosition, Vector3.zero, timer2);
+                returnProgress += Time.deltaTime * (Frequency / 2);
+                transform.localPosition = Vector3.Lerp(transform.localPosition, Vector3.zero, returnProgress);
             }
         }
     }
