@@ -140,10 +140,10 @@ public class InteractionManager : SingletonTemporary<InteractionManager> {
         int index = -1;
         for (int i = 0; i < Targets.Count; i++) {
             // Squared distance avoids a square root; the 9000 limit is therefore about 95 units.
-            float tryThis = Vector3.SqrMagnitude(Camera.main.transform.position - Targets[i].receiver.gameObject.transform.position);
-            if ((tryThis < minDist) && (Targets[i].receiver.Interactable)) {
+            float sqrDist = Vector3.SqrMagnitude(Camera.main.transform.position - Targets[i].receiver.gameObject.transform.position);
+            if ((sqrDist < minDist) && (Targets[i].receiver.Interactable)) {
                 index = i;
-                minDist = tryThis;
+                minDist = sqrDist;
             }
         }
         if (index >= 0) {
