@@ -72,10 +72,10 @@ public class InteractionTarget_Door_Slide : InteractionTarget
     {
         Obstacle = GetComponent<NavMeshObstacle>();
 
-        var Data = new List<AudioMixerGroup>();
-        Data.AddRange(Resources.FindObjectsOfTypeAll<AudioMixerGroup>());
+        var groups = new List<AudioMixerGroup>();
+        groups.AddRange(Resources.FindObjectsOfTypeAll<AudioMixerGroup>());
         Source = gameObject.AddComponent<AudioSource>();
-        Source.outputAudioMixerGroup = Data.Find(query => query.name == "Effects");
+        Source.outputAudioMixerGroup = groups.Find(query => query.name == "Effects");
 
         DoorLeft = transform.FindChild("Doors/DoorLeft");
         DoorRight = transform.FindChild("Doors/DoorRight");
