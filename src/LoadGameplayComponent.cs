@@ -4,7 +4,7 @@ using I2.Loc;
 
 public class LoadGameplayComponent : SingletonTemporary<LoadGameplayComponent> {
 
-    private AsyncOperation LoadLevel;
+    private AsyncOperation LoadOperation;
     public bool isLoaded;
     public GameObject PlayerGO;
     public Transform PlayerTransform;
@@ -19,13 +19,13 @@ public class LoadGameplayComponent : SingletonTemporary<LoadGameplayComponent> {
     IEnumerator Start() {
         // The gameplay scene loads on top of the current one; everything below relies on objects
         // from it.
-        LoadLevel = Application.LoadLevelAdditiveAsync("_MainGameplay");
+        LoadOperation = Application.LoadLevelAdditiveAsync("_MainGameplay");
         float t = 0f;
-        while (!LoadLevel.isDone) {
+        while (!LoadOperation.isDone) {
             t += Time.deltaTime;
             // Progress shown is half the real progress plus elapsed seconds, clamped to 1, so the
             // bar fills within about a second even if loading reports little.
-            PlayServices.GetInstance().ShowLoader("Loading...", true, Mathf.Clamp(LoadLevel.progress * 0.5f + t, 0f, 1f));
+            PlayServices.GetInstance().ShowLoader("Loading...", true, Mathf.Clamp(LoadOperation.progress * 0.5f + t, 0f, 1f));
             yield return null;
         }
         PlayServices.GetInstance().ShowLoader("Loading...", true, 1f);
