@@ -29,7 +29,7 @@ public class MusicPlayer : MonoBehaviour
     //---------------------------
     List<AudioSource> Sources = new List<AudioSource>();
 
-    AudioSource Audio1, Audio2;
+    AudioSource CurrentSource, NextSource;
 
     void Start()
     {
@@ -38,10 +38,10 @@ public class MusicPlayer : MonoBehaviour
         var list = new List<AudioMixerGroup>();
         list.AddRange(Resources.FindObjectsOfTypeAll<AudioMixerGroup>());
         // Assumes a group named "Master" exists, otherwise this throws.
-        var ambientpack = list.Find(query => query.name == "Master").audioMixer;
+        var mixer = list.Find(query => query.name == "Master").audioMixer;
 
-        ambientpack.SetFloat("Sounds", PlayerDataManager.SoundLevel);
-        ambientpack.SetFloat("Music", PlayerDataManager.MusicLevel);
+        mixer.SetFloat("Sounds", PlayerDataManager.SoundLevel);
+        mixer.SetFloat("Music", PlayerDataManager.MusicLevel);
 
         for (int i = 0; i < Layers; i++)
         {
@@ -56,8 +56,8 @@ public class MusicPlayer : MonoBehaviour
         }
 
         // Needs Layers >= 2.
-        Audio1 = Sources[0];
-        Audio2 = Sources[1];
+        CurrentSource = Sources[0];
+        NextSource = Sources[1];
 
         Playlist.Clear();
         foreach (var seq in Roll)
@@ -80,24 +80,24 @@ public class MusicPlayer : MonoBehaviour
     {
         yield return new WaitForSeconds(0.5f);
         int index = 0;
-        Audio1.clip = Playlist[index];
+        CurrentSource.clip = Playlist[index];
 
         if (index == 0 && firsttime)
         {
-            Audio1.Play();
+            CurrentSource.Play();
             firsttime = false;
         }
         while (true)
         {
-            Audio2.clip = Playlist[GetIndex(index + 1)];
+            NextSource.clip = Playlist[GetIndex(index + 1)];
             // Schedules the next clip sample-accurately at the end of the current one, for gapless
             // playback.
-            Audio2.PlayScheduled(AudioSettings.dspTime + Audio1.clip.length - Audio1.time);
+            NextSource.PlayScheduled(AudioSettings.dspTime + CurrentSource.clip.length - CurrentSource.time);
 
-            yield return new WaitForSeconds(Audio1.clip.length);
+            yield return new WaitForSeconds(CurrentSource.clip.length);
             // Swaps the two sources, so the one just scheduled becomes current.
-            Audio1 = Audio1 == Sources[0] ? Sources[1] : Sources[0];
-            Audio2 = Audio1 == Sources[0] ? Sources[1] : Sources[0];
+            CurrentSource = CurrentSource == Sources[0] ? Sources[1] : Sources[0];
+            NextSource = CurrentSource == Sources[0] ? Sources[1] : Sources[0];
             index++;
             // The post-increment passes the already advanced index. The net step is +1, with a
             // wrap.
@@ -128,10 +128,10 @@ public class MusicPlayer : MonoBehaviour
         {
             // A timeScale under 0.1 counts as paused.
             if (Time.timeScale < 0.1f)
-            if(Audio1 != null && Audio2 != null)
+            if(CurrentSource != null && NextSource != null)
             {
-                Audio1.Pause();
-                Audio2.Stop();
+                CurrentSource.Pause();
+                NextSource.Stop();
                 paused = true;
             }
         }
@@ -139,12 +139,12 @@ public class MusicPlayer : MonoBehaviour
         if (paused)
         {
             if (Time.timeScale > 0.1f)
-            if (Audio1 != null && Audio2 != null)
-            if(Audio1.clip != null)
+            if (CurrentSource != null && NextSource != null)
+            if(CurrentSource.clip != null)
             {
-                Audio1.UnPause();
+                CurrentSource.UnPause();
                 // Reschedules the following clip from the remaining time of the paused one.
-                Audio2.PlayScheduled(AudioSettings.dspTime + Audio1.clip.length - Audio1.time);
+                NextSource.PlayScheduled(AudioSettings.dspTime + CurrentSource.clip.length - CurrentSource.time);
                 paused = false;
             }
         }
