@@ -228,7 +228,7 @@ public class ObjectiveManager : MonoBehaviour
             {
                 ws.SlotWeapon.CollectableClipID = Weapon.AmmoType.None;
             }
-            HideAllObjects(GameObject.Find("Collectables").transform);
+            DestroyAllChildren(GameObject.Find("Collectables").transform);
             Singleton<RespawnManager>.GetInstance().ArenaOn();
         }
         ShowMessage();
@@ -344,8 +344,8 @@ public class ObjectiveManager : MonoBehaviour
         int GoalValue = Mathf.Clamp(((WaveCounter * 25 + 100) / 100), 1, 9) * 100;
         // Level code adds the goal tier and ten per start point beyond the first, counting at most
         // ten points.
-        int IQ = 2000 + GoalValue + (Mathf.Clamp(StartPoints.Count, 0, 10) - 1) * 10;
-        code = ByteDataParser.CreateRandomLevel(IQ);
+        int clamp = 2000 + GoalValue + (Mathf.Clamp(StartPoints.Count, 0, 10) - 1) * 10;
+        code = ByteDataParser.CreateRandomLevel(clamp);
         return ByteDataParser.ParseByteData(code);
     }
 
@@ -377,12 +377,12 @@ public class ObjectiveManager : MonoBehaviour
     /// <summary>
     /// Depth-first destroy of every object under the root; the root itself is kept.
     /// </summary>
-    void HideAllObjects(Transform root)
+    void DestroyAllChildren(Transform root)
     {
         foreach (Transform child in root)
         {
             if(child.childCount > 0)
-                HideAllObjects(child);
+                DestroyAllChildren(child);
             Destroy(child.gameObject);
         }
     }
