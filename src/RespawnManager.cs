@@ -142,11 +142,11 @@ public class RespawnManager : Singleton<RespawnManager>
             // skipped in arena mode, where the queue is rotated instead.
             if (SpawnQueue.Count > MaxActiveEnemies && !Arenamode)
             {
-                NavMesh.SamplePosition(Player.position, out nhit, 55, NavMesh.AllAreas);
+                NavMesh.SamplePosition(Player.position, out navHit, 55, NavMesh.AllAreas);
                 for (int i = 0; i < SpawnQueue.Count; i++)
                 {
-                    NavMesh.CalculatePath(nhit.position, SpawnQueue[i].transform.position, NavMesh.AllAreas, path1);
-                    SpawnQueue[i].DistanceFromStart = path1.corners.sqrMagnitude();
+                    NavMesh.CalculatePath(navHit.position, SpawnQueue[i].transform.position, NavMesh.AllAreas, path);
+                    SpawnQueue[i].DistanceFromStart = path.corners.sqrMagnitude();
                     // One path is computed per frame, which spreads the pathfinding cost when the
                     // queue is long.
                     yield return new WaitForEndOfFrame();
@@ -312,12 +312,12 @@ public class RespawnManager : Singleton<RespawnManager>
         }
     }
 
-    NavMeshPath path1 = new NavMeshPath();
-    NavMeshHit nhit = new NavMeshHit();
+    NavMeshPath path = new NavMeshPath();
+    NavMeshHit navHit = new NavMeshHit();
 
     bool CheckPoint(SpawnPont point)
     {
-        return Raycast(Player.position + Vector3.up, point.transform.position + Vector3.up, out hit1);
+        return Raycast(Player.position + Vector3.up, point.transform.position + Vector3.up, out sightHit);
     }
 
     List<GameObject> FindAllAllowed(SpawnPont PointData)
@@ -609,7 +609,7 @@ public class RespawnManager : Singleton<RespawnManager>
         }
     }
 
-    RaycastHit hit1;
+    RaycastHit sightHit;
     Vector3 origin;
     Vector3 direction1, direction2, direction3;
 
