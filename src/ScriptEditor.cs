@@ -255,7 +255,7 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
         if (methodname < 0)
             return;
         string method = methodname.ToString();
-        bool cache;
+        bool isSkippable;
         switch (methodname)
         {
             case Methods.StartSpawn:
@@ -274,20 +274,20 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
             case Methods.ShowObject:
             case Methods.EndOfLevel:
             case Methods.SpawnDoctorZombie:
-                cache = false;
+                isSkippable = false;
             break;
             default:
-                cache = true;
+                isSkippable = true;
                 break;
         }
         if (input.Length <= 0)
         {
-            LevelScript.Add(new ScriptEntry(method, null, cache));
+            LevelScript.Add(new ScriptEntry(method, null, isSkippable));
             return;
         }
         // Keeps the original casing for string parameters, since object names are looked up
         // case-sensitively.
-        string tempinput = input;
+        string originalInput = input;
         // Dots count as separators, so "1.5" becomes two parts and is parsed as a Vector2 rather
         // than as a float. Only a single whole number reaches the float branch.
         input = input.Replace('.', ',').ToLower();
@@ -299,30 +299,30 @@ public class ScriptEditor : SingletonTemporary<ScriptEditor>
                 // Any text containing "true" or "false" becomes a bool, even inside a longer name.
                 if (input.Contains("true"))
                 {
-                    LevelScript.Add(new ScriptEntry(method, true, cache));
+                    LevelScript.Add(new ScriptEntry(method, true, isSkippable));
                     return;
                 }
                 if (input.Contains("false"))
                 {
-                    LevelScript.Add(new ScriptEntry(method, false, cache));
+                    LevelScript.Add(new ScriptEntry(method, false, isSkippable));
                     return;
                 }
                 if (!regex.IsMatch(input))
                 {
-                    LevelScript.Add(new ScriptEntry(method, tempinput, cache));
+                    LevelScript.Add(new ScriptEntry(method, originalInput, isSkippable));
                     return;
                 }
-                LevelScript.Add(new ScriptEntry(method, Convert.ToSingle(input), cache));
+                LevelScript.Add(new ScriptEntry(method, Convert.ToSingle(input), isSkippable));
                 return;
             // The parts go to Convert.ToSingle, which uses the current culture; non-numeric parts
             // throw. Inputs with more than three parts add no step at all.
             case 2:
                 data = new Vector2(Convert.ToSingle(input.Split(',')[0]), Convert.ToSingle(input.Split(',')[1]));
-                LevelScript.Add(new ScriptEntry(method, data, cache));
+                LevelScript.Add(new ScriptEntry(method, data, isSkippable));
                 return;
             case 3:
                 data = new Vector3(Convert.ToSingle(input.Split(',')[0]), Convert.ToSingle(input.Split(',')[1]), Convert.ToSingle(input.Split(',')[2]));
-                LevelScript.Add(new ScriptEntry(method, data, cache));
+                LevelScript.Add(new ScriptEntry(method, data, isSkippable));
                 return;
         }
     }
