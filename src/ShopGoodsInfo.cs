@@ -602,56 +602,56 @@ public class ShopGoodsInfo : MonoBehaviour
     public void Prev()
     {
         AllGoodsLoader.ShopItem[] allGoods = FindObjectOfType<AllGoodsLoader>().Goods.ToArray();
-        int                       selI     = -1;
+        int                       selectedIndex = -1;
 
         for (int i = 0; i < allGoods.Length; i++)
         {
             if (allGoods[i].SKU == currentSKU)
             {
-                selI = i;
+                selectedIndex = i;
                 break;
             }
         }
 
         // Wraps to the last item when stepping back past the first. An unknown current SKU leaves
         // index -1, which also wraps to the last.
-        if (selI - 1 < 0)
+        if (selectedIndex - 1 < 0)
         {
-            selI = allGoods.Length - 1;
+            selectedIndex = allGoods.Length - 1;
         }
         else
         {
-            selI--;
+            selectedIndex--;
         }
 
-        LoadInfo(allGoods[selI].SKU);
+        LoadInfo(allGoods[selectedIndex].SKU);
     }
 
     public void Next()
     {
         AllGoodsLoader.ShopItem[] allGoods = FindObjectOfType<AllGoodsLoader>().Goods.ToArray();
-        int                       selI     = -1;
+        int                       selectedIndex = -1;
 
         for (int i = 0; i < allGoods.Length; i++)
         {
             if (allGoods[i].SKU == currentSKU)
             {
-                selI = i;
+                selectedIndex = i;
                 break;
             }
         }
 
         // Wraps to the first item past the end. An unknown current SKU gives -1 + 1, which also
         // lands on the first.
-        if (selI + 1 > allGoods.Length - 1)
+        if (selectedIndex + 1 > allGoods.Length - 1)
         {
-            selI = 0;
+            selectedIndex = 0;
         }
         else
         {
-            selI++;
+            selectedIndex++;
         }
 
-        LoadInfo(allGoods[selI].SKU);
+        LoadInfo(allGoods[selectedIndex].SKU);
     }
 }
