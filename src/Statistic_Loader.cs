@@ -15,7 +15,7 @@ public class Statistic_Loader : MonoBehaviour {
 	public Text Armshots;
 	public Text XP;
 
-	bool CheckAchievements = false;
+	bool AchievementsChecked = false;
 
 	/// <summary>
 	/// Runs every time the statistics screen becomes active: returns pooled objects, mutes sound
@@ -88,9 +88,9 @@ public class Statistic_Loader : MonoBehaviour {
 	/// is enabled again.
 	/// </summary>
 	void UnlockAchievements(){
-		if (CheckAchievements)
+		if (AchievementsChecked)
 			return;
-		CheckAchievements = true;
+		AchievementsChecked = true;
 
 		Singleton<Achievement_Unlocker>.GetInstance().CheckAllAchievements();
 	}
