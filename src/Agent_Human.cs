@@ -362,7 +362,7 @@ public class Agent_Human : AI_Agent
     public void Explosion(Vector3 position)
     {
         // Deals 90% to 99% of BaseHealth, e.g. 90 to 99 at 100, so an explosion kills only an
-        // already hurt or overhealed player.
+        // already hurt player.
         TakeDamage(Utils.RandomRange(BaseHealth - (BaseHealth / 10), BaseHealth - 1));
         if (Health <= 0)
         {

@@ -110,7 +110,7 @@ public class AudioPlayer : MonoBehaviour
             Init();
         if (ClipNamed.Count == 0) return;
 
-        // Count - 1 as the upper bound assumes Utils.RandomRange is inclusive.
+        // Count - 1 as the upper bound, since Utils.RandomRange includes it.
         CurrentClip = ClipNamed[Utils.RandomRange(0, ClipNamed.Count - 1)].clip;
 
         PlayCurrentClip();

@@ -148,7 +148,7 @@ ByteData
     static int GetRandomDigit(int[] array)
     {
         // Picks from the min..max range of the array, not from its elements, so only contiguous
-        // arrays give the listed values. Whether the max is included depends on Utils.RandomRange.
+        // arrays give the listed values. Utils.RandomRange includes the max.
         return Utils.RandomRange(Mathf.Min(array), Mathf.Max(array));
     }
 }

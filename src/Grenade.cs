@@ -56,7 +56,7 @@ public class Grenade : MonoBehaviour
 
     void OnCollisionEnter(Collision collision)
     {
-        // Only the first collision counts. Later contacts only play no sound.
+        // Once a collision has set Collide, later contacts are ignored and play no sound.
         if (Collide)
             return;
 

@@ -29,7 +29,7 @@ public class InteractionTarget_Barricade : InteractionTarget {
     void ShowBarrcadeMesh()
     {
         // Above half of BaseHealth shows Full, above zero Half, zero or less Destroyed; e.g.
-        // BaseHealth 100 at 50 shows Half. Integer division applies if these are ints.
+        // BaseHealth 100 at 50 shows Half. BaseHealth / 2 is integer division.
         Full.SetActive(aiAgent.Health > aiAgent.BaseHealth / 2);
         Half.SetActive(aiAgent.Health > 0 && !( aiAgent.Health > aiAgent.BaseHealth / 2));
         Destroyed.SetActive(aiAgent.Health <= 0);

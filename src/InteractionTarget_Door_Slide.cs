@@ -118,7 +118,8 @@ public class InteractionTarget_Door_Slide : InteractionTarget
 
     private void ForceOpen()
     {
-        // Same as Open(true): locks the door so players can no longer close it, then opens.
+        // Like Open(true) without the move sound: locks the door so players can no longer close
+        // it, then opens.
         _isLocked = true;
         Interactable = false;
         UI1.sharedMaterial = Locked;

@@ -55,8 +55,7 @@ public class PlayServices : Singleton<PlayServices> {
     #region GoogleServices
     public string GetLeaderboardId(LeaderboardId id)
     {
-        // Resources are parsed once and reused; Init also fills this list, so the fallback only
-        // matters if this runs before Awake.
+        // Init fills this list, so the fallback only matters if this runs before Awake.
         resources = resources ?? LoadResources();
         switch (id)
         {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Threading;
 
-/// !IMPORTANT Add Awake() method to all your singeltons and call InitOnAwake() in it
-
 public class SingletonTemporary<T> : MonoBehaviour where T: MonoBehaviour
 {
 	private const string LogPrefix = "<color=magenta>SingletonTemporary</color> ";

@@ -65,7 +65,7 @@ public class Statistic_Loader : MonoBehaviour {
 
 
 
-            // time is compared in the same units as the thresholds: 60, 300 and 600.
+            // time is in seconds: the thresholds are 1, 5 and 10 minutes.
             if (Singleton<StatisticsManager>.GetInstance().time >= 60)
                 Singleton<Achievement_Unlocker>.GetInstance().UnlockAchievement(Achievement_Unlocker.AchievementList.achievement_arena_survivor);
 

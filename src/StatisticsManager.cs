@@ -20,9 +20,8 @@ public class StatisticsManager : Singleton<StatisticsManager> {
     const int Level1XP = 1000;
 
     /// <summary>
-    /// Backing fields are only written through their properties, except in Reset and Init order:
-    /// Reset assigns via properties, so each zeroing fires events and recomputes XP against the old
-    /// XPcache.
+    /// Backing fields are only written through their properties; Reset assigns via properties too, so
+    /// each zeroing fires events and recomputes XP against the old XPcache.
     /// </summary>
     private int _Shots;
     /// <summary>
