@@ -99,9 +99,7 @@ public class MusicPlayer : MonoBehaviour
             CurrentSource = CurrentSource == Sources[0] ? Sources[1] : Sources[0];
             NextSource = CurrentSource == Sources[0] ? Sources[1] : Sources[0];
             index++;
-            // The post-increment passes the already advanced index. The net step is +1, with a
-            // wrap.
-            index = GetIndex(index++);
+            index = GetIndex(index);
         }
     }
 
